@@ -1,0 +1,51 @@
+using System.Runtime.Serialization.Formatters.Binary;
+using System;
+using System.IO;
+
+namespace zalrador
+{
+    /// <summary>
+    /// Writes and reads whole object graphs with BinaryFormatter. Simple assembly style records
+    /// assembly names without version, so files stay readable when the assembly version changes.
+    /// </summary>
+    public class Serializer
+    {
+        public Serializer()
+        {
+        }
+        public void SerializeObject(string filename, object objectToSerialize)
+        {
+            // FileMode.Create truncates an existing file, so a failure partway through leaves a
+            // damaged file and no earlier copy.
+            Stream stream = File.Open(filename, FileMode.Create);
+            BinaryFormatter formatter = new BinaryFormatter();
+            formatter.AssemblyFormat = System.Runtime.Serialization.Formatters.FormatterAssemblyStyle.Simple;
+            formatter.Serialize(stream, objectToSerialize);
+            stream.Close();
+        }
+
+        /// <summary>
+        /// Returns null instead of throwing on a missing or unreadable file; the stream is not
+        /// closed on that path.
+        /// </summary>
+        public object DeSerializeObject(string filename)
+        {
+            object objectToSerialize;
+            try
+            {
+                stat.imsg("Deserialize: Read file {0}", filename);
+                Stream stream = File.Open(filename, FileMode.Open);
+                BinaryFormatter formatter = new BinaryFormatter();
+                formatter.AssemblyFormat = System.Runtime.Serialization.Formatters.FormatterAssemblyStyle.Simple;
+                objectToSerialize = (object)formatter.Deserialize(stream);
+                stream.Close();
+                return objectToSerialize;
+            }
+            catch (Exception x)
+            {
+                stat.imsg("DeSerializeObject failed {0}", x.ToString());
+            }
+            return null;
+        }
+    }
+}
