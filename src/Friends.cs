@@ -457,7 +457,7 @@ namespace zalrador
 	    x.set_userpass(ac.email, ac.online_code);
 	    x.set_devname("PC");
 	    x.set_client("YesPC 1.0");
-	    x.set_server("https://svr.synoren.com");
+	    x.set_server(Properties.Settings.Default.presence_server);
 	}
 
 	public bool do_login() {

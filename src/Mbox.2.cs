@@ -1,7 +1,5 @@
 using System;
 using System.IO;
-using System.Windows.Controls;
-using System.Windows.Media;
 using System.IO.Compression;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.Runtime.Serialization;

@@ -71,7 +71,7 @@ namespace zalrador
         }
         public static string get_version()
         {
-            string uri = string.Format("http://version.example/yesversion.dat");
+            string uri = Properties.Settings.Default.version_url;
             WebRequest webrequest = WebRequest.Create(uri);
             try
             {

@@ -644,9 +644,12 @@ public class sendmail : Form, IMessageFilter {
 	    HTMLEditor.Navigate(fname);
 	    // DomDocument is read right after Navigate, before DocumentCompleted has fired; designMode
 	    // set here makes the body editable.
-	    doc = HTMLEditor.Document.DomDocument as IHTMLDocument2;
+	    // Under Mono the browser control has no HTML engine and no document to make editable.
+	    if (HTMLEditor.Document != null) doc = HTMLEditor.Document.DomDocument as IHTMLDocument2;
+	    if (doc != null) {
 	    doc.charset = "utf-8";
 	    doc.designMode = "On";
+	    }
 
 	stat.imsg("init: mode is {0} STEPZ", mode);
 	this.Show();
@@ -1175,11 +1178,6 @@ public class sendmail : Form, IMessageFilter {
     {
 
     }
-    private void body_ChildChanged(object sender, System.Windows.Forms.Integration.ChildChangedEventArgs e)
-    {
-
-    }
-
     private void indent_Click(object sender, EventArgs e)
     {
         
