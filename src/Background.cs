@@ -69,7 +69,6 @@ namespace zalrador
             Friends f = new Friends();
             f.set_account(a);
             f.load();
-            f.set_state("online");
             friends = f;
             load_faces();
         }
@@ -88,6 +87,8 @@ namespace zalrador
                     if (friends != null)
                     {
                         friends.run();
+                        // after the first run has logged in: a state asked for earlier is not sent
+                        friends.set_state("online");
                         load_faces();
                     }
                     foreach (Account a in ac.all.ToList())
@@ -244,10 +245,27 @@ namespace zalrador
         }
 
         /// <summary>
+        /// Mbuild writes no Date and no Message-ID: they are added before sending, so that the copy
+        /// in Sent and the one delivered share the Message-ID that presence events name.
+        /// </summary>
+        static string stamp(string from, string build)
+        {
+            int end = build.IndexOf("\r\n\r\n");
+            string head = "\r\n" + (end < 0 ? build : build.Substring(0, end));
+            if (head.IndexOf("\r\nMessage-ID:", StringComparison.OrdinalIgnoreCase) < 0)
+                build = String.Format("Message-ID: <{0}@{1}>\r\n", Guid.NewGuid().ToString("N"),
+                                      stat.email_only(from).Split('@').Last()) + build;
+            if (head.IndexOf("\r\nDate:", StringComparison.OrdinalIgnoreCase) < 0)
+                build = String.Format("Date: {0}\r\n", MimeKit.Utils.DateUtils.FormatDate(DateTimeOffset.Now)) + build;
+            return build;
+        }
+
+        /// <summary>
         /// Sends through the sender's account and keeps a copy in its Sent folder.
         /// </summary>
         static bool send_now(string from, string to, string build)
         {
+            build = stamp(from, build);
             Account a = ac.find(from);
             if (a == null) a = primary;
             string result;
@@ -506,7 +524,6 @@ namespace zalrador
         {
             if (friends == null) return;
             friends.set_account(primary);
-            friends.set_state("online");
             friends.reset();
         }
 

@@ -49,6 +49,7 @@ namespace zalrador
         private AutoResetEvent signal = new AutoResetEvent(false);
         private Queue<object[]> events = new Queue<object[]>();
 
+        private static FormatOptions crlf = new FormatOptions { NewLineFormat = NewLineFormat.Dos };
         private static List<Imap> live = new List<Imap>();
         private static string last_error = null;
 
@@ -116,6 +117,11 @@ namespace zalrador
             }
         }
 
+        public static string one_line(string s)
+        {
+            return Regex.Replace(s ?? "", @"\s*[\r\n]+\s*", " ").Trim();
+        }
+
         private void log(string fmt, params object[] args)
         {
             string s = "imap " + logname + ": " + string.Format(fmt, args);
@@ -138,7 +144,7 @@ namespace zalrador
         private string fail(string what, Exception e)
         {
             if (e is AggregateException && e.InnerException != null) e = e.InnerException;
-            string s = string.Format("{0} failed ({1}): {2}", what, host, e.Message);
+            string s = string.Format("{0} failed ({1}): {2}", what, host, one_line(e.Message));
             log("{0} [{1}]", s, e.GetType().Name);
             if (!netisopen())
             {
@@ -198,13 +204,13 @@ namespace zalrador
             }
             catch (Exception e)
             {
-                result = e.Message;
-                log("login {0}:{1} {2} failed: {3}", host, port, user, e.Message);
+                result = one_line(e.Message);
+                log("login {0}:{1} {2} failed: {3}", host, port, user, result);
                 try { client.Dispose(); } catch (Exception) { }
                 client = null;
                 lock (live)
                 {
-                    last_error = string.Format("Login to {0} failed: {1}", host, e.Message);
+                    last_error = string.Format("Login to {0} failed: {1}", host, result);
                 }
                 return false;
             }
@@ -392,8 +398,8 @@ namespace zalrador
                 foreach (IMessageSummary s in run(header_request(fields)))
                 {
                     MemoryStream ms = new MemoryStream();
-                    if (s.Headers != null) s.Headers.WriteTo(ms);
-                    ms.Write(new byte[] { 13, 10 }, 0, 2);
+                    if (s.Headers != null) s.Headers.WriteTo(crlf, ms);
+                    else ms.Write(new byte[] { 13, 10 }, 0, 2);
                     ret.Add(make_header(s, raw_text(ms.ToArray()), 0));
                 }
                 ret.Sort((a, b) => a.uid.CompareTo(b.uid));
@@ -943,16 +949,16 @@ namespace zalrador
 
             public void LogConnect(Uri uri) { im.proto("connect " + uri); }
 
-            public void LogClient(byte[] b, int off, int n) { line("C: ", b, off, n); }
+            public void LogClient(byte[] b, int off, int n) { line("C: ", b, off, n, true); }
 
-            public void LogServer(byte[] b, int off, int n) { line("S: ", b, off, n); }
+            public void LogServer(byte[] b, int off, int n) { line("S: ", b, off, n, false); }
 
-            private void line(string who, byte[] b, int off, int n)
+            private void line(string who, byte[] b, int off, int n, bool mask)
             {
                 if (im.log_cb == null) return;
                 byte[] c = new byte[n];
                 Array.Copy(b, off, c, 0, n);
-                if (AuthenticationSecretDetector != null)
+                if (mask && AuthenticationSecretDetector != null)
                     foreach (AuthenticationSecret s in AuthenticationSecretDetector.DetectSecrets(b, off, n))
                         for (int i = s.StartIndex - off; i < s.StartIndex - off + s.Length && i < n; i++)
                             if (i >= 0) c[i] = (byte)'*';

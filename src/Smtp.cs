@@ -70,8 +70,8 @@ namespace zalrador
             }
             catch (Exception e)
             {
-                result = e.Message;
-                stat.imsg("smtp: send from {0} to {1} via {2}:{3} failed: {4}", ac.email, to, ac.smtp_server, ac.smtp_port, e.Message);
+                result = Imap.one_line(e.Message);
+                stat.imsg("smtp: send from {0} to {1} via {2}:{3} failed: {4}", ac.email, to, ac.smtp_server, ac.smtp_port, result);
                 return false;
             }
         }

@@ -6,7 +6,7 @@ set -euo pipefail
 DIR=${MAILHOST_DIR:-/tmp/zalrador-mail}
 HERE=$(cd "$(dirname "$0")" && pwd)
 CONF=$DIR/dovecot.conf USERS=$DIR/users CERT=$DIR/cert.pem KEY=$DIR/key.pem
-SYSCERT=/usr/local/share/ca-certificates/zalrador-mailhost.crt
+SYSCERT=/usr/local/share/ca-certificates/zalrador-mailhost-$(printf %s "$DIR" | md5sum | cut -c1-8).crt
 
 die() { echo "mailhost: $*" >&2; exit 1; }
 prepare() {
@@ -21,7 +21,7 @@ wait_gone() { for _ in $(seq 50); do kill -0 "$1" 2>/dev/null || return 0; sleep
 
 make_cert() {
     if [ ! -f "$CERT" ] || [ ! -f "$KEY" ]; then
-        openssl req -x509 -newkey rsa:2048 -nodes -days 3650 -keyout "$KEY" -out "$CERT" -subj /CN=localhost \
+        openssl req -x509 -newkey rsa:2048 -nodes -days 3650 -keyout "$KEY" -out "$CERT" -subj "/O=zalrador test mailhost $(date +%s%N)/CN=localhost" \
             -addext "subjectAltName=DNS:localhost,IP:127.0.0.1" -addext "basicConstraints=critical,CA:TRUE" \
             -addext "keyUsage=critical,digitalSignature,keyEncipherment,keyCertSign" \
             -addext "extendedKeyUsage=serverAuth" 2>/dev/null || die "openssl could not make the certificate"

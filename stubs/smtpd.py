@@ -1,8 +1,9 @@
 # Test SMTP server for the mail client (started by stubs/mailhost.sh; not the product): listens on
 # 127.0.0.1:1025 with STARTTLS, requires AUTH PLAIN/LOGIN against the mailhost passwd-file and delivers
 # each message into the recipients' Maildir/new. Usage: /usr/bin/python3 smtpd.py STATE_DIR
-import asyncio, hmac, os, pwd, signal, socket, ssl, sys, time, warnings
+import asyncio, hmac, logging, os, pwd, signal, socket, ssl, sys, time, warnings
 warnings.filterwarnings("ignore")
+logging.getLogger("mail.log").setLevel(logging.ERROR)
 import crypt
 from aiosmtpd.smtp import SMTP, AuthResult
 
@@ -33,7 +34,7 @@ def authenticator(server, session, envelope, mechanism, data):
     except Exception as e:
         print("auth error:", e, flush=True)
         ok = False
-    return AuthResult(success=ok)
+    return AuthResult(success=ok, handled=False, auth_data=data)
 
 def deliver(email, content):
     global counter
