@@ -108,6 +108,8 @@ namespace zalrador
                     }
                     if (stat.time() - last_close > 30)
                     {
+                        foreach (Account a in ac.all.ToList())
+                            if (a.copy_folders().Count() == 0) a.get_folders();
                         Account.close_unused();
                         last_close = stat.time();
                     }
@@ -193,7 +195,7 @@ namespace zalrador
                     if (done) moved(b, newuid);
                 }
                 else if (b.todo == Todo.copy)
-                    done = im.copy(b.uid, dest);
+                    done = im.copy(b.uid, dest) >= 0;
                 else if (b.todo == Todo.delete)
                 {
                     done = im.delete(b.uid);
@@ -435,11 +437,7 @@ namespace zalrador
             int newuid = -1;
             if (im.select(reminders_box.imfoldername))
             {
-                if (r.when_repeat > 0)
-                {
-                    if (im.copy(r.ruid, inbox.imfoldername))
-                        newuid = im.search("all").DefaultIfEmpty(0).Max();
-                }
+                if (r.when_repeat > 0) newuid = im.copy(r.ruid, inbox.imfoldername);
                 else newuid = im.move(r.ruid, inbox.imfoldername);
             }
             if (newuid > 0)

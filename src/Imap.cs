@@ -817,19 +817,22 @@ namespace zalrador
             return netisopen();
         }
 
-        public bool copy(int uid, string dest)
+        /// <summary>
+        /// Copies uid to dest; the new uid there, 0 when the server does not say, -1 on failure.
+        /// </summary>
+        public int copy(int uid, string dest)
         {
-            if (!ready("copy", true)) return false;
+            if (!ready("copy", true)) return -1;
             try
             {
-                folder.CopyTo(new UniqueId((uint)uid), find_folder(dest, true));
-                log("copied {0} from {1} to {2}", uid, cur_folder, dest);
-                return true;
+                UniqueId? n = folder.CopyTo(new UniqueId((uint)uid), find_folder(dest, true));
+                log("copied {0} from {1} to {2} as {3}", uid, cur_folder, dest, n.HasValue ? n.Value.Id : 0);
+                return n.HasValue ? (int)n.Value.Id : 0;
             }
             catch (Exception e)
             {
                 fail("copy " + uid + " to " + dest, e);
-                return false;
+                return -1;
             }
         }
 

@@ -44,7 +44,10 @@ namespace zalrador
         private void mainform_Shown(object sender, EventArgs e)
         {
             if (Background.ac.Count() == 0)
+            {
                 new settings().ShowDialog(this);
+                Background.ac.save();
+            }
             if (!Ini.done_invite && Background.primary != null)
             {
                 Ini.done_invite = true;
