@@ -58,12 +58,12 @@ public class PresenceTests
     public void favourite_online_reading_and_picture_reach_the_other_side()
     {
         Account me = Engine.me;
+        Account bee = Hosts.user("bee");
+        Background.add_contact(String.Format("Bee <{0}>", bee.email), true);
         Online mine = activate(me);
         Assert.True(mine.send_picture(picture(Color.Red)));
         Background.ac.save();
         Background.relogin();
-
-        Account bee = Hosts.user("bee");
         activate(bee);
         Friends theirs = new Friends();
         theirs.set_account(bee);
@@ -73,7 +73,6 @@ public class PresenceTests
         t.Start();
         try
         {
-            Background.add_contact(String.Format("Bee <{0}>", bee.email), true);
             Hosts.wait(() => Background.find_friend(bee.email).isonline, 60);
 
             string subject = "Agenda " + Guid.NewGuid().ToString("N");
@@ -84,8 +83,13 @@ public class PresenceTests
             Mbox inbox = Mbox.findadd(bee, "Inbox");
             inbox.get_some(0, new Progobj());
             string mid = inbox.clone_msgs().Single(m => m.get_header("Subject") == subject).mid;
-            theirs.set_activity("Reading", me.email, mid);
-            Hosts.wait(() => sent.clone_msgs().Single(m => m.get_header("Subject") == subject).flags_opened, 60);
+            // an activity that comes while the receiver logs in again is not delivered: say it again
+            int tries = 0;
+            Hosts.wait(() =>
+            {
+                if (tries++ % 25 == 0) theirs.set_activity("Reading", me.email, mid);
+                return sent.clone_msgs().Single(m => m.get_header("Subject") == subject).flags_opened;
+            }, 60);
 
             Assert.True(theirs.do_send_image(picture(Color.Blue)));
             Hosts.wait(() => Background.find_friend(bee.email).imagebig != null, 60);

@@ -48,6 +48,7 @@ public class ReminderTests
     [Fact]
     public void list_in_the_composer_sends_one_merged_message_each()
     {
+        Assert.NotNull(Engine.me);
         Account ann = Hosts.user("ann"), ben = Hosts.user("ben");
         foreach (Account a in new[] { ann, ben })
         {
