@@ -19,7 +19,7 @@ static class Hosts
 
     static Hosts()
     {
-        root = AppDomain.CurrentDomain.BaseDirectory;
+        root = Path.GetDirectoryName(typeof(Hosts).Assembly.Location);
         while (!File.Exists(Path.Combine(root, "stubs", "mailhost.sh"))) root = Path.GetDirectoryName(root);
         string data = Path.Combine(Path.GetTempPath(), "zalrador-tests-" + Guid.NewGuid().ToString("N"));
         Environment.SetEnvironmentVariable("ZALRADOR_DATA", data);
