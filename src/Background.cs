@@ -47,6 +47,7 @@ namespace zalrador
         static List<int> hilight = new List<int>();
         static List<AMessage> pending = new List<AMessage>();
         static List<string> requests = null;
+        static object requests_lock = new object();
         static int last_close = 0;
 
         /// <summary>
@@ -665,7 +666,7 @@ namespace zalrador
 
         public static bool request_is_done(string email)
         {
-            lock (invitations)
+            lock (requests_lock)
             {
                 if (requests == null)
                     requests = File.Exists(requests_file()) ? File.ReadAllLines(requests_file()).ToList() : new List<string>();
@@ -676,7 +677,7 @@ namespace zalrador
         public static void request_done(string email)
         {
             if (request_is_done(email)) return;
-            lock (invitations)
+            lock (requests_lock)
             {
                 requests.Add(stat.email_only(email).ToLower());
                 File.WriteAllLines(requests_file(), requests);

@@ -53,6 +53,18 @@ namespace zalrador
         private static List<Imap> live = new List<Imap>();
         private static string last_error = null;
 
+        /// <summary>
+        /// Under Mono a blocking read on a TLS stream holds a thread-pool thread for as long as it
+        /// waits (an IDLE waits for minutes); with the pool's small default the web requests of the
+        /// presence loop and the windows then never get a thread and hang.
+        /// </summary>
+        static Imap()
+        {
+            int workers, ports;
+            ThreadPool.GetMinThreads(out workers, out ports);
+            ThreadPool.SetMinThreads(Math.Max(workers, 32), Math.Max(ports, 32));
+        }
+
         public void set_log(cb_log cb) { log_cb = cb; }
         public void set_fetch_cb(cb_fetch cb) { fetch_cb = cb; }
 
@@ -735,7 +747,7 @@ namespace zalrador
             CancellationToken tok = idle_done.Token;
             ImapClient c = client;
             idle_started = stat.time();
-            idle_task = Task.Run(() => c.Idle(tok));
+            idle_task = Task.Factory.StartNew(() => c.Idle(tok), TaskCreationOptions.LongRunning);
             msg = "+OK idling";
             return true;
         }

@@ -139,6 +139,7 @@ namespace zalrador
                 WebResponse response = request.GetResponse();
                 System.Drawing.Image image = System.Drawing.Image.FromStream(response.GetResponseStream());
                 image.Save(fname, System.Drawing.Imaging.ImageFormat.Jpeg);
+                response.Close();
                 stat.imsg("Image was successfully fetched and saved {0} x={1} y={2}", fname, image.Width, image.Height);
                 return true;
             }
@@ -481,6 +482,7 @@ namespace zalrador
                 Stream streamResponse = pollresponse.GetResponseStream();
                 StreamReader streamReader = new StreamReader(streamResponse);
                 poll_output = streamReader.ReadToEnd();
+                pollresponse.Close();
                 poll_done = true;
                 poll_pending = false;
             }
