@@ -45,7 +45,7 @@ namespace zalrador
             this.exit});
             this.menu.Location = new System.Drawing.Point(0, 0);
             this.menu.Name = "menu";
-            this.menu.Size = new System.Drawing.Size(300, 24);
+            this.menu.Size = new System.Drawing.Size(380, 24);
             this.inbox.Text = "Inbox";
             this.inbox.Click += new System.EventHandler(this.inbox_Click);
             this.compose.Text = "Compose";
@@ -76,7 +76,7 @@ namespace zalrador
             this.favourites.ItemHeight = 36;
             this.favourites.Location = new System.Drawing.Point(0, 27);
             this.favourites.Name = "favourites";
-            this.favourites.Size = new System.Drawing.Size(300, 400);
+            this.favourites.Size = new System.Drawing.Size(380, 400);
             this.favourites.DrawItem += new System.Windows.Forms.DrawItemEventHandler(this.favourites_DrawItem);
             this.favourites.DoubleClick += new System.EventHandler(this.favourites_DoubleClick);
             this.favourites.MouseDown += new System.Windows.Forms.MouseEventHandler(this.favourites_MouseDown);
@@ -98,7 +98,7 @@ namespace zalrador
             | System.Windows.Forms.AnchorStyles.Right)));
             this.status.Location = new System.Drawing.Point(0, 430);
             this.status.Name = "status";
-            this.status.Size = new System.Drawing.Size(300, 20);
+            this.status.Size = new System.Drawing.Size(380, 20);
             //
             // timer
             //
@@ -108,7 +108,7 @@ namespace zalrador
             //
             // mainform
             //
-            this.ClientSize = new System.Drawing.Size(300, 450);
+            this.ClientSize = new System.Drawing.Size(380, 450);
             this.Controls.Add(this.status);
             this.Controls.Add(this.favourites);
             this.Controls.Add(this.menu);
