@@ -40,6 +40,7 @@ namespace zalrador
         static Friends friends;
         static List<Bentry> que = new List<Bentry>();
         static List<Email> emails = new List<Email>();
+        // activities also guards events and invitations
         static List<Activity> activities = new List<Activity>();
         static List<Activity> events = new List<Activity>();
         static List<string> invitations = new List<string>();
@@ -90,7 +91,7 @@ namespace zalrador
                         friends.run();
                         // after the first run has logged in: a state asked for earlier is not sent
                         friends.set_state("online");
-                        load_faces();
+                        if (update_gui) load_faces();
                     }
                     foreach (Account a in ac.all.ToList())
                     {
@@ -400,10 +401,11 @@ namespace zalrador
             foreach (Reminder r in due)
             {
                 bool done = r.folder == "[Outgoing]" ? send_later(r) : remind(r);
-                if (!done) continue;
                 lock (que)
                 {
-                    if (r.when_repeat > 0)
+                    if (!done)
+                        r.when = stat.time() + 60;  // tried again later
+                    else if (r.when_repeat > 0)
                         while (r.when <= stat.time()) r.when += r.when_repeat;
                     else
                         r.set_del();
@@ -450,9 +452,11 @@ namespace zalrador
                 if (r.when_repeat == 0) reminders_box.move(r.ruid, "Inbox", newuid);
                 if (im.select(inbox.imfoldername)) im.store_flag(newuid, "\\Seen", false);
             }
+            bool open = im.netisopen();
             primary.imap_free(im);
             if (newuid < 0) stat.emsg("reminder for uid {0} failed", r.ruid);
-            return newuid >= 0;
+            // as in the queue: a broken connection tries again, a refused move is given up
+            return newuid >= 0 || open;
         }
 
         /// <summary>
