@@ -19,7 +19,7 @@ namespace zalrador
                 foreach (Friend f in all)
                     if (f.isfavourite() == fav && !string.IsNullOrEmpty(f.email))
                         people.Items.Add(f.nameandemail());
-            List<string> lists = all.SelectMany(f => f.get_lists()).Where(l => l.Length > 0).Distinct().ToList();
+            List<string> lists = Background.get_lists();
             lists.Sort();
             foreach (string l in lists)
                 people.Items.Add(String.Format("[List: {0}]", l));

@@ -645,6 +645,9 @@ namespace zalrador
             return get_contacts_all().Where(f => f.is_list(name)).ToList();
         }
 
+        /// <summary>
+        /// The names of the mail-merge lists that the contacts are on.
+        /// </summary>
         public static List<string> get_lists()
         {
             return get_contacts_all().SelectMany(f => f.get_lists()).Where(x => x.Length > 0).Distinct().ToList();
