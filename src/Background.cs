@@ -111,7 +111,7 @@ namespace zalrador
                     if (stat.time() - last_close > 30)
                     {
                         foreach (Account a in ac.all.ToList())
-                            if (a.copy_folders().Count() == 0) a.get_folders();
+                            a.get_folders();
                         Account.close_unused();
                         last_close = stat.time();
                     }

@@ -167,14 +167,13 @@ namespace zalrador
             try
             {
                 // Inverts the display scale, e.g. a 0.5 shrink becomes 2.0, so a 100 px display
-                // square becomes 200 px in the original. This runs on every click, so a second Ok
-                // after a failed crop uses the flipped factor again.
-                scaled = 1.0/scaled;
+                // square becomes 200 px in the original.
+                double inverse = 1.0/scaled;
                 Rectangle bob = new Rectangle();
-                bob.X = (int)(rect.X * scaled);
-                bob.Y = (int)(rect.Y * scaled);
-                bob.Width = (int)(rect.Width * scaled);
-                bob.Height = (int)(rect.Height * scaled);
+                bob.X = (int)(rect.X * inverse);
+                bob.Y = (int)(rect.Y * inverse);
+                bob.Width = (int)(rect.Width * inverse);
+                bob.Height = (int)(rect.Height * inverse);
 
                 // DialogResult is set only after a successful crop; on an exception the dialog
                 // stays open and faceonly keeps its previous value.

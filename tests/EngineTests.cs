@@ -53,6 +53,9 @@ public class EngineTests
         Account vip = Hosts.user("vip");
         Background.add_contact(String.Format("Vera Vip <{0}>", vip.email), true);
         Assert.True(Background.find_friend(vip.email).isfavourite());
+        // the engine's Inbox watch has made its first sweep
+        int seen = Hosts.deliver(Engine.me, "Inbox", "x@example.test", "Before", "first");
+        Hosts.wait(() => Mbox.findadd(Engine.me, "Inbox").finduid(seen) != null);
         string subject = "Urgent " + Guid.NewGuid().ToString("N");
         string result;
         Assert.True(Smtp.send(vip, Engine.me.email, Hosts.built(vip, Engine.me.email, subject, "Call me"), out result), result);
@@ -62,5 +65,19 @@ public class EngineTests
         Assert.Equal(subject, p.mb.finduid(p.uid).get_header("Subject"));
         Background.clear_if_pending(p.mb, p.uid);
         Assert.Equal(0, Background.pending_count());
+    }
+
+    [Fact]
+    public void folder_made_on_the_server_later_reaches_the_folder_list()
+    {
+        Account me = Engine.me;
+        Hosts.wait(() => me.copy_folders().Contains("Done"));
+        string folder = "Projects" + Guid.NewGuid().ToString("N").Substring(0, 8);
+        string result;
+        Imap im = me.imap_login("test", out result);
+        Assert.True(im.append(folder, "Subject: new folder\r\n\r\nfirst\r\n", false) > 0);
+        me.imap_free(im);
+
+        Hosts.wait(() => me.copy_folders().Contains(folder), 70);
     }
 }

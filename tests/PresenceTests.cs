@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics;
 using System.Drawing;
 using System.IO;
 using System.Linq;
@@ -99,6 +100,31 @@ public class PresenceTests
         finally
         {
             stop = true;
+        }
+    }
+
+    [Fact]
+    public void version_check_reads_what_the_service_serves()
+    {
+        var free = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+        free.Start();
+        int port = ((System.Net.IPEndPoint)free.LocalEndpoint).Port;
+        free.Stop();
+        string version = String.Format("7.{0}.3", port);
+        Process p = Process.Start(new ProcessStartInfo("/usr/bin/python3",
+            String.Format("{0}/stubs/presence.py --port {1} --version {2}", Hosts.root, port, version)) { UseShellExecute = false });
+        var settings = zalrador.Properties.Settings.Default;
+        string before = settings.version_url;
+        try
+        {
+            settings["version_url"] = String.Format("http://127.0.0.1:{0}/yesversion.dat", port);
+            Hosts.wait(() => Online.get_version() != "", 10);
+            Assert.Equal(version, Online.get_version().Trim());
+        }
+        finally
+        {
+            settings["version_url"] = before;
+            p.Kill();
         }
     }
 }
