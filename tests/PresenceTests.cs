@@ -118,8 +118,9 @@ public class PresenceTests
         try
         {
             settings["version_url"] = String.Format("http://127.0.0.1:{0}/yesversion.dat", port);
-            Hosts.wait(() => Online.get_version() != "", 10);
-            Assert.Equal(version, Online.get_version().Trim());
+            string got = "";
+            Hosts.wait(() => (got = Online.get_version()) != "", 10);
+            Assert.Equal(version, got.Trim());
         }
         finally
         {
