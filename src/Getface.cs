@@ -84,6 +84,7 @@ namespace zalrador
             this.cancel.TabIndex = 3;
             this.cancel.Text = "Cancel";
             this.cancel.UseVisualStyleBackColor = true;
+            this.cancel.DialogResult = System.Windows.Forms.DialogResult.Cancel;
             // Getface
             this.AutoScaleDimensions = new System.Drawing.SizeF(6F, 13F);
             this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
@@ -136,7 +137,9 @@ namespace zalrador
         {
             using (Pen p = new Pen(Color.Red, 2))
             {
-                e.Graphics.DrawRectangle(p, this.rect);
+                // A drag left of the press point gives a negative size, which DrawRectangle skips.
+                e.Graphics.DrawRectangle(p, Rectangle.FromLTRB(Math.Min(rect.Left, rect.Right), Math.Min(rect.Top, rect.Bottom),
+                    Math.Max(rect.Left, rect.Right), Math.Max(rect.Top, rect.Bottom)));
             }
         }
         private void pictureBox1_MouseDown(object sender, MouseEventArgs e)

@@ -216,8 +216,8 @@ namespace zalrador {
 		sb.AppendFormat ("Content-Transfer-Encoding: base64\r\n");
 		sb.AppendFormat ("\r\n");
 		add_base64 (sb, body_html);
-		sb.AppendFormat ("\r\n--{0}--\r\n", b2);
 	    }
+	    sb.AppendFormat ("\r\n--{0}--\r\n", b2);
 
 
 	    if (files.Count() > 0) {

@@ -380,10 +380,10 @@ namespace zalrador
 					stat.imsg("nonfriend: trying to get their picture.");
 					// The "noface" file marks that a fetch was already tried, so later views of
 					// the same sender skip it.
-					File.Create(noface_fname);
 					if (!bg4.IsBusy)
 					{
-						bg4.RunWorkerAsync();
+						File.Create(noface_fname).Close();
+						bg4.RunWorkerAsync(e);
 					}
 				}
 				load_image(stat.appcommon("masked_man.png"));
@@ -1411,9 +1411,10 @@ namespace zalrador
 				set_msg(body);
 				getting_body = false;
 			}
-			catch
+			catch (Exception x)
 			{
-
+				stat.imsg("gb_got_message: could not show the message {0}", x.ToString());
+				getting_body = false;
 			}
 		}
 		private bool gb_progress(Mentry me, int got, int tot)
@@ -1506,9 +1507,9 @@ namespace zalrador
 						subj,
 						mentry.bodytext);
 
-					// The reminder is queued by folder name and uid, and the message is then
-					// hidden from this list until hide_list is cleared.
-					Background.que_remind(formmb.foldername, msg.uid, x.get_remind_time(),
+					// The reminder is queued by the message's own folder name and uid, and the
+					// message is then hidden from this list until hide_list is cleared.
+					Background.que_remind(mentry.mb.foldername, mentry.uid, x.get_remind_time(),
 						x.get_repeat_time(), subj);
 					vanish(mentry);
 					open_next();
@@ -2230,7 +2231,7 @@ namespace zalrador
 			if(Background.has_message())
 			{
 				next.Text = String.Format("Next VIP {0}", Background.pending_count());
-				next.Font = stat.bold(SystemFonts.MenuFont);
+				if (!next.Font.Bold) next.Font = stat.bold(SystemFonts.MenuFont);
 				next.ForeColor = Color.Red;
 				next.Visible = true;
 			}
@@ -2243,7 +2244,7 @@ namespace zalrador
 					next.Visible = true;
 				}else
 					next.Visible = false;
-					next.Font = SystemFonts.MenuFont;
+					if (next.Font.Bold) next.Font = SystemFonts.MenuFont;
 				next.ForeColor = Color.Black;
 			}
 			try
@@ -2948,14 +2949,14 @@ namespace zalrador
 			searchall.Text = "Busy...";
 			update_items();
 			if (!bg2.IsBusy)
-				bg2.RunWorkerAsync();
+				bg2.RunWorkerAsync(search.Text);
 			this.Cursor = Cursors.WaitCursor;
 		}
 		private void bg2_DoWork(object sender, System.ComponentModel.DoWorkEventArgs e)
 		{
 			int start_time = stat.time();
 			stat.imsg("bg2: dowork: starting");
-			formmb.imap_search(search.Text,isfulltext,out progress.progress_text);
+			formmb.imap_search((string)e.Argument,isfulltext,out progress.progress_text);
 			stat.imsg("bg2: dowork: finsihed");
 			progress.progress_text = String.Format("Search took {0} seconds", 
 				stat.time()-start_time);
@@ -3118,7 +3119,7 @@ namespace zalrador
 			update_items();
 			isfulltext = true;
 			if (!bg2.IsBusy)
-				bg2.RunWorkerAsync();
+				bg2.RunWorkerAsync(search.Text);
 			this.Cursor = Cursors.WaitCursor;
 		}
 
@@ -3147,7 +3148,7 @@ namespace zalrador
 		private void bg4_DoWork(object sender, System.ComponentModel.DoWorkEventArgs e)
 		{
 			string email_address;
-			email_address = stat.email_only(m.from);
+			email_address = (string)e.Argument;
 			Online o = new Online();
 			Friends.setup_online(o, Background.ac.primary());
 			stat.imsg("dowork: get picture for user {0}", email_address);
@@ -3276,7 +3277,7 @@ namespace zalrador
 				boundx.Offset(f.image.Width, 0);
 
 			if (!m.flags_seen)
-				bkfnt = stat.bold(bkfnt);
+				bkfnt = boldfont;
 			if (!m.iscached)
 			{
 				g.DrawString(fs, bkfnt, Brushes.Gray, boundx, sl);
@@ -3329,6 +3330,8 @@ namespace zalrador
 			{
 			g.DrawImageUnscaled(f.image, boundx.X, boundx.Y +5);
 			}
+			br2.Dispose();
+			sl.Dispose();
 		}
 		private void list_Resize(object sender, EventArgs e)
 		{

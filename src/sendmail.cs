@@ -484,15 +484,15 @@ public class sendmail : Form, IMessageFilter {
         Application.RemoveMessageFilter(this);
     }
     /// <summary>
-    /// Catches Tab for every window in the application while this form exists, and turns it into
-    /// four non-breaking spaces when the editor has focus. Returning true also swallows Tab
-    /// everywhere else, so Tab never moves focus between controls.
+    /// Sees Tab for every window in the application while this form exists, and turns it into
+    /// four non-breaking spaces when this form's editor has focus. Tab anywhere else is left to
+    /// the other filters and the window it was meant for.
     /// </summary>
     public bool PreFilterMessage(ref Message m)
     {
         if (m.Msg == 0x0100)                // WM_KEYDOWN
         {
-            if (m.WParam.ToInt32() == (int)Keys.Tab)
+            if (m.WParam.ToInt32() == (int)Keys.Tab && HTMLEditor.Focused)
             {
                 do_tab_key();
                 return true;
@@ -508,8 +508,8 @@ public class sendmail : Form, IMessageFilter {
     System.Drawing.Image.GetThumbnailImageAbort myCallback =
     new System.Drawing.Image.GetThumbnailImageAbort(this.ThumbnailCallback);
     Image z = Image.FromFile(fname);
-    z = stat.image_resize_pixels(z, 80, 80);
-    face.Image = z;
+    face.Image = stat.image_resize_pixels(z, 80, 80);
+    z.Dispose();
 
         } catch (Exception ee) {
             stat.imsg("Could not read image file {0} {1}", fname, ee.ToString());
@@ -817,9 +817,7 @@ public class sendmail : Form, IMessageFilter {
 	bool found = false;
 	foreach (string name in names) {
 	    string n = name;
-	    // This first pass tests entries without trimming, so a list entry after ", " with a space
-	    // is not found here. The second pass does trim.
-	    if (n.StartsWith(listclue)) {
+	    if (n.Trim().StartsWith(listclue)) {
 		found = true;
 		break;
 	    }
@@ -876,13 +874,13 @@ public class sendmail : Form, IMessageFilter {
     /// <summary>
     /// Returns the plain-text lines of the body for the send log and for building a subject.
     /// Splitting on both '\r' and '\n' puts an empty entry between every CRLF pair. n ends as the
-    /// index of the last non-empty entry, and the array is cut to n - 1 entries.
+    /// index of the last non-empty entry, and the array is cut after it.
     /// </summary>
     public string[] get_body() 
     {
         string html = HTMLEditor.DocumentText;
         html = stat.html_to_text(html);
-        int n = 1;
+        int n = -1;
         string[] s = html.Split("\r\n".ToCharArray());
 	for (int i=0; i<s.Count(); i++) {
 	    string a = s[i];
@@ -891,9 +889,7 @@ public class sendmail : Form, IMessageFilter {
 	    if (a.Length>0) n = i;
 	}
 	    stat.imsg("resized to {0}", n);
-	    // Array.Resize throws when n - 1 is negative, which happens when n is 0, that is when the
-	    // only non-empty entry sits at index 0.
-	    Array.Resize(ref s, n - 1);
+	    Array.Resize(ref s, n + 1);
 	    stat.imsg("resized to =={0}", s.Count());
 
         return s;
@@ -1188,9 +1184,10 @@ public class sendmail : Form, IMessageFilter {
     }
     public void mykeydown(Object sender, EventArgs xe)
     {
-	KeyEventArgs e = (KeyEventArgs)xe;
+	// AttachEventHandler hands over plain EventArgs, which carry no key.
+	KeyEventArgs e = xe as KeyEventArgs;
 	stat.imsg("mykeydown evenet");
-	if (e.KeyCode == Keys.Tab)
+	if (e != null && e.KeyCode == Keys.Tab)
 	{
 	    stat.imsg("SHOULD INSERT SOME SPACES OF SOME SORT");
 	    e.Handled = true;
@@ -1198,7 +1195,8 @@ public class sendmail : Form, IMessageFilter {
     }
     public void mykeypress(Object sender, EventArgs xe)
     {
-	KeyPressEventArgs e = (KeyPressEventArgs)xe;
+	KeyPressEventArgs e = xe as KeyPressEventArgs;
+	if (e == null) return;
 	stat.imsg("mykeypress evenet {0}", e.KeyChar);
 	e.Handled = true;
     }
@@ -1394,12 +1392,12 @@ public class sendmail : Form, IMessageFilter {
 	    isin = xisin;
 	    if (e.TagName=="UL") isin=true;
 	    if (e.TagName=="OL") isin=true;
-	    // qdepth is a parameter that is incremented in the loop, so a BLOCKQUOTE sibling visited
-	    // before the marker's branch also adds to the count.
-	    if (e.TagName=="BLOCKQUOTE") qdepth++;
+	    // Only the BLOCKQUOTEs on the way down count, not siblings visited before.
+	    int q = qdepth;
+	    if (e.TagName=="BLOCKQUOTE") q++;
 	    if (e.CanHaveChildren)
 		if (e.Children != null && e.Children.Count > 0)
-		    if (is_inside(e.Children, thing, isin, depth+1, qdepth, th))
+		    if (is_inside(e.Children, thing, isin, depth+1, q, th))
 			return true;
 	    if (e==thing) {
 		e.OuterHtml="";

@@ -119,7 +119,7 @@ namespace zalrador
                 // The new email is selected so that modify and delete act on the new account.
                 email.SelectedItem = s;     // go to the end  of list, as we add it there         
             }
-            
+            a.Dispose();
         }
 
         private void email_Leave_1(object sender, System.EventArgs e)
@@ -151,6 +151,7 @@ namespace zalrador
                 a.init( stat.current_identity);
             }
             a.ShowDialog();
+            a.Dispose();
         }
 
         private void account_delete_Click(object sender, System.EventArgs e)

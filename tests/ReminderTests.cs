@@ -31,6 +31,18 @@ public class ReminderTests
         Mentry back = inbox.clone_msgs().Single(m => m.is_reminder && m.get_header("Subject") == subject);
         Assert.False(back.flags_seen);
         Assert.Empty(Hosts.find(me, "[Reminders]", subject));
+
+        // set in the reader while the body is still coming
+        string call = "Call back " + Guid.NewGuid().ToString("N");
+        int uid2 = Hosts.deliver(me, "Done", "clinic@example.test", call, "Wednesday");
+        Mbox done = Mbox.findadd(me, "Done");
+        done.get_some(0, new Progobj());
+        readmsg reader = new readmsg(done);
+        reader.open_message(done.finduid(uid2));
+        ((ListBox)reader.Controls.Find("times", true)[0]).SelectedItem = "1 Hour";
+        Hosts.wait(() => Hosts.find(me, "[Reminders]", call).Count == 1);
+        Assert.Empty(Hosts.find(me, "Done", call));
+        reader.Dispose();
     }
 
     [Fact]
@@ -56,13 +68,15 @@ public class ReminderTests
             Background.find_friend(a.email).list_add("team");
         }
         sendmail s = new sendmail();
-        s.init("[List: team]", null, null, null, "", sendmail.Mode.Normal);
+        Account cal = Hosts.user("cal");
+        s.init(cal.email + ", [List: team]", null, null, null, "", sendmail.Mode.Normal);
         string tag = Guid.NewGuid().ToString("N");
         s.Controls.Find("subject", true)[0].Text = "Hi {{FIRSTNAME}} " + tag;
         ((Button)s.Controls.Find("send", true)[0]).PerformClick();
 
         Hosts.wait(() => Hosts.find(ann, "Inbox", "Hi Ann " + tag).Count == 1 && Hosts.find(ben, "Inbox", "Hi Ben " + tag).Count == 1);
         Assert.Empty(Hosts.find(ann, "Inbox", "Hi Ben " + tag));
+        Hosts.wait(() => Hosts.find(cal, "Inbox", tag).Count == 1);
     }
 
     [Fact]

@@ -72,7 +72,7 @@ public class WindowTests
     }
 
     [Fact]
-    public void face_square_is_cropped_from_the_full_picture_after_an_empty_try()
+    public void face_square_is_cropped_from_the_full_picture_after_an_empty_try_and_cancel_keeps_none()
     {
         // 640x480 shows at 400x300; the face is where the display square (250,50) 100 wide maps
         Bitmap photo = new Bitmap(640, 480);
@@ -81,6 +81,18 @@ public class WindowTests
             g.Clear(Color.White);
             g.FillRectangle(Brushes.Blue, 400, 80, 160, 160);
         }
+        Getface none = new Getface(photo);
+        DialogResult cancelled = DialogResult.None;
+        none.Shown += (s, a) =>
+        {
+            find<Button>(none, "cancel").PerformClick();
+            cancelled = none.DialogResult;
+            none.Close();
+        };
+        none.ShowDialog();
+        Assert.Equal(DialogResult.Cancel, cancelled);
+        Assert.Null(none.faceonly);
+
         Getface face = new Getface(photo);
         face.Shown += (s, a) =>
         {
