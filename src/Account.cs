@@ -55,14 +55,14 @@ namespace zalrador
         private List<string> special = new List<string>();
 
         /// <summary>
-        /// Replaces the list reference, so later locks are on the new list while a thread already
-        /// inside lock(folders) holds the old one.
+        /// Copies into the list that every lock(folders) is on.
         /// </summary>
         public void set_folders(List<string> x)
         {
             lock (folders)
             {
-                folders = x;
+                folders.Clear();
+                folders.AddRange(x);
             }
         }
 
@@ -427,6 +427,8 @@ namespace zalrador
                 special = (List<string>)info.GetValue("special", typeof(List<string>));
                 no_monitor = (bool)info.GetValue("no_monitor", typeof(bool));
                 save_password = (bool)info.GetValue("save_password", typeof(bool));
+                x_smtp_user = (string)info.GetValue("x_smtp_user", typeof(string));
+                x_smtp_pass = Hide.DecryptString((string)info.GetValue("x_smtp_pass", typeof(string)), "PASSWORD_KEY_PLACEHOLDER");
             }
             catch (Exception x)
             {
@@ -501,9 +503,10 @@ namespace zalrador
         {
             info.AddValue("email", email);
             info.AddValue("user", user);
-            // When pass is null the "pass" entry is left out, and the loading constructor then
-            // throws at that read and skips every field read after it.
+            // A null pass is saved as an empty entry, so the loading constructor still finds it
+            // and reads every field after it.
             if (pass != null) info.AddValue("pass", Hide.EncryptString(pass, "PASSWORD_KEY_PLACEHOLDER"));
+            else info.AddValue("pass", "");
             info.AddValue("online_code", online_code);
             info.AddValue("imap_server", imap_server);
             info.AddValue("smtp_server", smtp_server);
@@ -522,6 +525,8 @@ namespace zalrador
             info.AddValue("special", special);
             info.AddValue("no_monitor", no_monitor);
             info.AddValue("save_password", save_password);
+            info.AddValue("x_smtp_user", x_smtp_user);
+            info.AddValue("x_smtp_pass", Hide.EncryptString(x_smtp_pass, "PASSWORD_KEY_PLACEHOLDER"));
         }
 
         public string get_path(string file)

@@ -30,7 +30,9 @@ namespace zalrador
             if (ac == null) return new List<Address>();
             foreach (string folder in new string[] { "Inbox", "Sent", "Done" })
                 Mbox.findadd(ac, folder);
-            foreach (Mbox mb in Mbox.boxes.ToList())
+            List<Mbox> boxes;
+            lock (Mbox.boxes) boxes = Mbox.boxes.ToList();
+            foreach (Mbox mb in boxes)
             {
                 if (mb.ac != ac || mb.foldername == "[Recent]") continue;
                 foreach (Mentry m in mb.clone_msgs())

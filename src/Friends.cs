@@ -57,10 +57,10 @@ namespace zalrador
 	    string fname = get_path("friends.dat_new");
 	    stat.imsg("friends:save {0}", fname);
 	    try {
-		Stream str = File.Open(fname, FileMode.Create);
-		BinaryFormatter bin = new BinaryFormatter();
-		bin.Serialize(str, xx);
-		str.Close();
+		using (Stream str = File.Open(fname, FileMode.Create)) {
+		    BinaryFormatter bin = new BinaryFormatter();
+		    bin.Serialize(str, xx);
+		}
 		File.Delete(get_path("friends.dat"));
 		File.Move(fname, get_path("friends.dat"));
 
@@ -84,15 +84,15 @@ namespace zalrador
 	    string fname = get_path("friends.dat");
 	    stat.imsg("friends:load {0}", fname);
 	    try {
-		Stream str = File.Open(fname, FileMode.Open);
-		BinaryFormatter bin = new BinaryFormatter();
-		// The binder limits deserialization to the friend list types, and any other type in the
-		// file makes the load fail.
-		bin.Binder = new FriendsBinder();
-		xx = bin.Deserialize(str) as Friends;
+		using (Stream str = File.Open(fname, FileMode.Open)) {
+		    BinaryFormatter bin = new BinaryFormatter();
+		    // The binder limits deserialization to the friend list types, and any other type in
+		    // the file makes the load fail.
+		    bin.Binder = new FriendsBinder();
+		    xx = bin.Deserialize(str) as Friends;
+		}
 		all = xx.all;
 		nextuid = xx.nextuid;
-		str.Close();
 
 	    } catch (Exception ex ) {
 		stat.imsg("could not read friends.dat {0}", ex.ToString());
@@ -489,23 +489,24 @@ namespace zalrador
 		    stat.imsg("cbwho ADjusting user e={0} r={1} fnd.ret {2} pic is now set {3} ", 
 			      email, ret, x.ret, pic);
 		}
-		else {
-		    stat.imsg("Friend not found I guess {0}",email);
+	    }
+	    // The question is asked outside the lock, so the list stays free while it is open.
+	    if (x == null) {
+		stat.imsg("Friend not found I guess {0}",email);
 
-		    if ( ret == "ask" ) {
-			// Marked done before the dialog opens, so each requesting email is asked about at most
-			// once.
-			if (! Background.request_is_done(email) ) {		
-			    Background.request_done(email);
+		if ( ret == "ask" ) {
+		    // Marked done before the dialog opens, so each requesting email is asked about at most
+		    // once.
+		    if (! Background.request_is_done(email) ) {             
+			Background.request_done(email);
 
-			    if( MessageBox.Show("Favourte request from " + email, 
-						"Add favourite " + email, 
-						MessageBoxButtons.YesNo,
-						MessageBoxIcon.Question) == 
-				DialogResult.Yes ) {
-				stat.imsg("Adding friend");
-				Background.add_contact(email, true);
-			    }
+			if( MessageBox.Show("Favourte request from " + email, 
+					    "Add favourite " + email, 
+					    MessageBoxButtons.YesNo,
+					    MessageBoxIcon.Question) == 
+			    DialogResult.Yes ) {
+			    stat.imsg("Adding friend");
+			    Background.add_contact(email, true);
 			}
 		    }
 		}

@@ -88,6 +88,8 @@ public class Mentry : ISerializable
         datetime = m.datetime;
         bodytext = m.bodytext;
         is_reminder = m.is_reminder;
+        env_from = m.env_from;
+        env_to = m.env_to;
         if (mb == null) throw new IndexOutOfRangeException();
     }
     
@@ -190,11 +192,12 @@ internal class MboxSerializer
 	/// </summary>
 	public void SerializeObject(string filename, Mbox objectToSerialize)
 	{
-		Stream stream = File.Open(filename, FileMode.Create);
-		var bFormatter = new BinaryFormatter();
-		bFormatter.AssemblyFormat = System.Runtime.Serialization.Formatters.FormatterAssemblyStyle.Simple;
-		bFormatter.Serialize(stream, objectToSerialize);
-		stream.Close();
+		using (Stream stream = File.Open(filename, FileMode.Create))
+		{
+			var bFormatter = new BinaryFormatter();
+			bFormatter.AssemblyFormat = System.Runtime.Serialization.Formatters.FormatterAssemblyStyle.Simple;
+			bFormatter.Serialize(stream, objectToSerialize);
+		}
 	}
 
 	/// <summary>

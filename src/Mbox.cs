@@ -81,12 +81,14 @@ namespace zalrador
 
         /// <summary>
         /// The new list replaces the index and is written to disk before the counter is bumped.
+        /// It is copied into the list that every lock(msgs) is on.
         /// </summary>
         public void set_msgs(List<Mentry> all)
         {
             lock (msgs)
             {
-                msgs = all;
+                msgs.Clear();
+                msgs.AddRange(all);
                 save("set_msgs");
                 modified++;
             }
@@ -98,16 +100,19 @@ namespace zalrador
         /// </summary>
         public static Mbox findadd(Account xac, string xfold)
         {
-            foreach (Mbox mb in boxes)
+            lock (boxes)
             {
-                if (mb.ac == xac)
-                    if (xfold == mb.foldername)
-                        return mb;
+                foreach (Mbox mb in boxes)
+                {
+                    if (mb.ac == xac)
+                        if (xfold == mb.foldername)
+                            return mb;
+                }
+                // The new box is added to boxes only after its load has finished.
+                Mbox ret = new Mbox(xac, xfold); // does a load.
+                boxes.Add(ret);
+                return ret;
             }
-            // The new box is added to boxes only after its load has finished.
-            Mbox ret = new Mbox(xac, xfold); // does a load.
-            boxes.Add(ret);
-            return ret;
         }
 
         // ok - we dont save the mbox. We just save the index. We will probably put the message bodies
@@ -951,6 +956,7 @@ namespace zalrador
             if (foldername == "[Recent]")
             {
                 search_recent(wanted, isfulltext, out progress_text);
+                return;
             }
 
             stat.imsg("imap_search starting {0} login", wanted);

@@ -126,7 +126,7 @@ namespace zalrador
             string fname = get_picture_name_new(usertoget);
             stat.imsg("get_picture for user {0} {1}", usertoget, fname);
          
-            string url = string.Format("{0}/on?cmd=getimage&user={1}", server, usertoget);
+            string url = string.Format("{0}/on?cmd=getimage&user={1}", server, stat.url_encode(usertoget));
             stat.imsg("get_picture: request {0} {1} {2}", url, usertoget, user);
 
             WebRequest request = WebRequest.Create(url);
@@ -136,11 +136,12 @@ namespace zalrador
             try
             {
                 stat.imsg("get_picture for user {0} sending request {1}", usertoget, url);
-                WebResponse response = request.GetResponse();
-                System.Drawing.Image image = System.Drawing.Image.FromStream(response.GetResponseStream());
-                image.Save(fname, System.Drawing.Imaging.ImageFormat.Jpeg);
-                response.Close();
-                stat.imsg("Image was successfully fetched and saved {0} x={1} y={2}", fname, image.Width, image.Height);
+                using (WebResponse response = request.GetResponse())
+                using (System.Drawing.Image image = System.Drawing.Image.FromStream(response.GetResponseStream()))
+                {
+                    image.Save(fname, System.Drawing.Imaging.ImageFormat.Jpeg);
+                    stat.imsg("Image was successfully fetched and saved {0} x={1} y={2}", fname, image.Width, image.Height);
+                }
                 return true;
             }
             catch (Exception e)
@@ -258,6 +259,7 @@ namespace zalrador
                     {
                         need_activate = true;
                     }
+                    return false;
                 }
                 else
                     need_activate = false;
@@ -266,9 +268,8 @@ namespace zalrador
             catch (Exception e)
             {
                 stat.imsg("Send Friends failed {0}", e.ToString());
+                return false;
             }
-            // This returns true even if the post threw, so callers cannot tell from the result
-            // whether the server got the list.
             return true;
         }
 
@@ -314,14 +315,13 @@ namespace zalrador
             {
                 stat.imsg("Send Friends failed {0}", e.ToString());
             }
-            return true;
+            return false;
         }
 
         public bool do_register(out string result)
         {
-            // The user is put into the URL as is, and no credentials are sent, because the account
-            // does not exist yet at this point.
-            string url = string.Format("{0}/on?cmd=register&user={1}", server, user);
+            // No credentials are sent, because the account does not exist yet at this point.
+            string url = string.Format("{0}/on?cmd=register&user={1}", server, stat.url_encode(user));
             stat.imsg("REGISTER  {0}", url);
 
             WebGetRequest r = new WebGetRequest(url, "", "");
@@ -332,7 +332,7 @@ namespace zalrador
         }
         public bool do_activate(string etoken, out string result, out string ptoken)
         {
-            string url = string.Format("{0}/on?cmd=activate&user={1}&token={2}", server, user, etoken);
+            string url = string.Format("{0}/on?cmd=activate&user={1}&token={2}", server, stat.url_encode(user), etoken);
             stat.imsg("activate send...  {0}", url);
 
             WebGetRequest r = new WebGetRequest(url, "", "");
@@ -461,7 +461,7 @@ namespace zalrador
             pollrequest.Credentials = myNetworkCredential;
             try
             {
-                pollrequest.BeginGetResponse(new AsyncCallback(poll_finish), null);
+                pollrequest.BeginGetResponse(new AsyncCallback(poll_finish), pollrequest);
             }
             catch (Exception e)
             {
@@ -474,20 +474,29 @@ namespace zalrador
             return true;
         }
 
+        /// <summary>
+        /// The request comes with the result: once a poll is aborted, send_poll may already have
+        /// sent the next one, and the old poll's end must not answer for it.
+        /// </summary>
         private void poll_finish(IAsyncResult result)
         {
+            HttpWebRequest request = (HttpWebRequest)result.AsyncState;
             try
             {
-                pollresponse = (HttpWebResponse)pollrequest.EndGetResponse(result);
-                Stream streamResponse = pollresponse.GetResponseStream();
-                StreamReader streamReader = new StreamReader(streamResponse);
-                poll_output = streamReader.ReadToEnd();
-                pollresponse.Close();
+                using (pollresponse = (HttpWebResponse)request.EndGetResponse(result))
+                {
+                    Stream streamResponse = pollresponse.GetResponseStream();
+                    StreamReader streamReader = new StreamReader(streamResponse);
+                    string output = streamReader.ReadToEnd();
+                    if (request != pollrequest) return;
+                    poll_output = output;
+                }
                 poll_done = true;
                 poll_pending = false;
             }
             catch (Exception e)
             {
+                if (request != pollrequest) return;
                 poll_output = "-ERR Failed during poll2 " + e.ToString();
                 poll_done = true;
                 poll_pending = false;

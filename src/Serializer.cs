@@ -17,16 +17,16 @@ namespace zalrador
         {
             // FileMode.Create truncates an existing file, so a failure partway through leaves a
             // damaged file and no earlier copy.
-            Stream stream = File.Open(filename, FileMode.Create);
-            BinaryFormatter formatter = new BinaryFormatter();
-            formatter.AssemblyFormat = System.Runtime.Serialization.Formatters.FormatterAssemblyStyle.Simple;
-            formatter.Serialize(stream, objectToSerialize);
-            stream.Close();
+            using (Stream stream = File.Open(filename, FileMode.Create))
+            {
+                BinaryFormatter formatter = new BinaryFormatter();
+                formatter.AssemblyFormat = System.Runtime.Serialization.Formatters.FormatterAssemblyStyle.Simple;
+                formatter.Serialize(stream, objectToSerialize);
+            }
         }
 
         /// <summary>
-        /// Returns null instead of throwing on a missing or unreadable file; the stream is not
-        /// closed on that path.
+        /// Returns null instead of throwing on a missing or unreadable file.
         /// </summary>
         public object DeSerializeObject(string filename)
         {
@@ -34,11 +34,12 @@ namespace zalrador
             try
             {
                 stat.imsg("Deserialize: Read file {0}", filename);
-                Stream stream = File.Open(filename, FileMode.Open);
-                BinaryFormatter formatter = new BinaryFormatter();
-                formatter.AssemblyFormat = System.Runtime.Serialization.Formatters.FormatterAssemblyStyle.Simple;
-                objectToSerialize = (object)formatter.Deserialize(stream);
-                stream.Close();
+                using (Stream stream = File.Open(filename, FileMode.Open))
+                {
+                    BinaryFormatter formatter = new BinaryFormatter();
+                    formatter.AssemblyFormat = System.Runtime.Serialization.Formatters.FormatterAssemblyStyle.Simple;
+                    objectToSerialize = (object)formatter.Deserialize(stream);
+                }
                 return objectToSerialize;
             }
             catch (Exception x)

@@ -33,6 +33,17 @@ public class ImapTests
         inbox.imap_search("turnip", true, out progress);
         Assert.True(inbox.finduid(second).search_match);
         Assert.False(inbox.finduid(first).search_match);
+
+        // searched from [Recent], hits stay with the folder they are in
+        Hosts.deliver(a, "Sent", a.email, "Agenda", "no vegetables");
+        Hosts.deliver(a, "Sent", a.email, "Minutes", "none here either");
+        Mbox sent = Mbox.findadd(a, "Sent");
+        sent.get_some(0, new Progobj());
+        Assert.NotNull(sent.finduid(second));
+        a.build_recent();
+        Mbox.findadd(a, "[Recent]").imap_search("turnip", true, out progress);
+        Assert.True(inbox.finduid(second).search_match);
+        Assert.False(sent.finduid(second).search_match);
     }
 
     [Fact]

@@ -43,6 +43,18 @@ public class MessageTests
         Assert.Equal(File.ReadAllBytes(file), File.ReadAllBytes(m.attachments.get(0).path));
         m.cleanup();
         Assert.False(File.Exists(m.attachments.get(0).path));
+
+        // with no HTML part every multipart still closes
+        Mbuild plain = new Mbuild();
+        plain.set_from("ann@example.test", "Ann Smith");
+        plain.add_to("bob@example.test");
+        plain.set_body("Just text");
+        plain.add_file(file);
+        string raw = plain.buildit();
+        var boundaries = System.Text.RegularExpressions.Regex.Matches(raw, "boundary=\"([^\"]+)\"");
+        Assert.Equal(2, boundaries.Count);
+        foreach (System.Text.RegularExpressions.Match boundary in boundaries)
+            Assert.Contains("--" + boundary.Groups[1].Value + "--", raw);
     }
 
     [Fact]
@@ -79,16 +91,26 @@ public class MessageTests
     [Fact]
     public void saved_password_comes_back_and_is_not_in_the_file()
     {
+        // a file that does not read leaves no accounts, and is written over by the next save
+        File.WriteAllText(stat.app("accounts.dat"), "not an accounts file");
         Accounts acs = new Accounts();
+        acs.load();
+        Assert.Empty(acs.all);
         Account a = acs.findadd("pat@example.test");
         a.pass = "Sesame-Str33t";
         a.imap_server = "localhost";
+        a.smtp_user = "pat-out";
+        a.smtp_pass = "Other-Pa55";
         acs.save();
 
-        Assert.DoesNotContain("Sesame-Str33t", File.ReadAllText(stat.app("accounts.dat"), Encoding.GetEncoding("iso-8859-1")));
+        string saved = File.ReadAllText(stat.app("accounts.dat"), Encoding.GetEncoding("iso-8859-1"));
+        Assert.DoesNotContain("Sesame-Str33t", saved);
+        Assert.DoesNotContain("Other-Pa55", saved);
         Accounts back = new Accounts();
         back.load();
         Assert.Equal("Sesame-Str33t", back.find("pat@example.test").pass);
         Assert.Equal("localhost", back.find("pat@example.test").imap_server);
+        Assert.Equal("pat-out", back.find("pat@example.test").smtp_user);
+        Assert.Equal("Other-Pa55", back.find("pat@example.test").smtp_pass);
     }
 }

@@ -45,7 +45,7 @@ public class PresenceTests
     [Fact]
     public void wrong_password_needs_activation_and_the_token_logs_in()
     {
-        Account a = Hosts.user("newbie");
+        Account a = new Account(String.Format("new+{0}@example.test", Guid.NewGuid().ToString("N").Substring(0, 8)));
         Online o = new Online();
         Friends.setup_online(o, a);
         o.send_friends(new System.Collections.Generic.List<Friend>(), "everyone");
