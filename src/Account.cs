@@ -503,10 +503,9 @@ namespace zalrador
         {
             info.AddValue("email", email);
             info.AddValue("user", user);
-            // A null pass is saved as an empty entry, so the loading constructor still finds it
-            // and reads every field after it.
+            // When pass is null the "pass" entry is left out, and the loading constructor then
+            // throws at that read and skips every field read after it.
             if (pass != null) info.AddValue("pass", Hide.EncryptString(pass, "PASSWORD_KEY_PLACEHOLDER"));
-            else info.AddValue("pass", "");
             info.AddValue("online_code", online_code);
             info.AddValue("imap_server", imap_server);
             info.AddValue("smtp_server", smtp_server);

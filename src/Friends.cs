@@ -497,7 +497,7 @@ namespace zalrador
 		if ( ret == "ask" ) {
 		    // Marked done before the dialog opens, so each requesting email is asked about at most
 		    // once.
-		    if (! Background.request_is_done(email) ) {             
+		    if (! Background.request_is_done(email) ) {		
 			Background.request_done(email);
 
 			if( MessageBox.Show("Favourte request from " + email, 
