@@ -483,9 +483,9 @@ namespace zalrador
             HttpWebRequest request = (HttpWebRequest)result.AsyncState;
             try
             {
-                using (pollresponse = (HttpWebResponse)request.EndGetResponse(result))
+                using (HttpWebResponse response = (HttpWebResponse)request.EndGetResponse(result))
                 {
-                    Stream streamResponse = pollresponse.GetResponseStream();
+                    Stream streamResponse = response.GetResponseStream();
                     StreamReader streamReader = new StreamReader(streamResponse);
                     string output = streamReader.ReadToEnd();
                     if (request != pollrequest) return;
