@@ -207,8 +207,8 @@ namespace zalrador
             {
                 for (int i = 0; i < pool.Count(); i++)
                 {
-                    var j = pool[i];
-                    j.netclose();
+                    var im = pool[i];
+                    im.netclose();
                 }
 
                 pool.Clear();
@@ -222,9 +222,9 @@ namespace zalrador
             {
                 for (int i = 0; i < pool.Count(); i++)
                 {
-                    var j = pool[i];
+                    var im = pool[i];
                     print.Add(string.Format("freepool: {0} {1} age={2} isopen={3} f={4}\n",
-                              email, j.logname, j.age(), j.netisopen(), j.cur_folder));
+                              email, im.logname, im.age(), im.netisopen(), im.cur_folder));
                 }
             }
 
@@ -244,16 +244,16 @@ namespace zalrador
             {
                 for (int i = 0; i < pool.Count(); i++)
                 {
-                    Imap j = pool[i];
-                    stat.imsg("imap_find: pool: {0} {1} {2} {3} {4}", j.logname, j.host, j.user, j.age(), j.netisopen());
-                    if (j.host == host && j.user == user)
+                    Imap im = pool[i];
+                    stat.imsg("imap_find: pool: {0} {1} {2} {3} {4}", im.logname, im.host, im.user, im.age(), im.netisopen());
+                    if (im.host == host && im.user == user)
                     {
                         result++;
                         count = result;
-                        if (j.age() < 300 && j.netisopen())
+                        if (im.age() < 300 && im.netisopen())
                         {
-                            pool.Remove(j);
-                            return j;
+                            pool.Remove(im);
+                            return im;
                         }
                     }
                 }
@@ -272,22 +272,22 @@ namespace zalrador
             {
                 for (int i = pool.Count() - 1; i >= 0; i--)
                 {
-                    Imap a = pool[i];
-                    bool good = false;
+                    Imap im = pool[i];
+                    bool expired = false;
                     if (i == 0)
                     {
-                        if (a.age() > 120)
-                            good = true;
+                        if (im.age() > 120)
+                            expired = true;
                     }
                     else
                     {
-                        if (a.age() > 10)
-                            good = true;
+                        if (im.age() > 10)
+                            expired = true;
                     }
-                    if (good)
+                    if (expired)
                     {
-                        a.netclose();
-                        pool.Remove(a);
+                        im.netclose();
+                        pool.Remove(im);
                     }
                 }
             }
@@ -308,7 +308,7 @@ namespace zalrador
         {
             int timeout = 0;
 
-            Imap bob;
+            Imap im;
 
             int queuemax = 2;
             if (imap_server.Contains("gmail")) queuemax = 1;
@@ -318,14 +318,14 @@ namespace zalrador
 
             while (!Background.do_exit)
             {
-                bob = imap_find(imap_server, user, out count);
+                im = imap_find(imap_server, user, out count);
                 all_count = Imap.all_count(imap_server, user);
                 result = "+OK all good";
-                if (bob != null)
+                if (im != null)
                 {
-                    bob.logname = whence;
-                    bob.set_log(cblog);
-                    return bob;
+                    im.logname = whence;
+                    im.set_log(cblog);
+                    return im;
                 }
                 if (all_count > queuemax)
                 {
@@ -344,15 +344,15 @@ namespace zalrador
             }
 
             stat.imsg("imap:Waiting, Creating new channel, yay  {0} {1} whence {2} ", all_count, count, whence);
-            bob = new Imap();
-            bob.set_log(cblog);
-            bob.logname = whence;
+            im = new Imap();
+            im.set_log(cblog);
+            im.logname = whence;
 
             // On login failure result holds the message from login and null is returned.
-            if (!bob.login(imap_server, stat.atoi(imap_port), imap_ssl, user, pass, out result))
+            if (!im.login(imap_server, stat.atoi(imap_port), imap_ssl, user, pass, out result))
                 return null;
 
-            return bob;
+            return im;
         }
 
         public delegate void del_add_msg(Header m);
@@ -450,20 +450,20 @@ namespace zalrador
 
             // Called outside the folders lock so the network call does not block readers; INBOX
             // and blank names are left out.
-            List<string> bob = im.list("*");
+            List<string> names = im.list("*");
 
             lock (folders)
             {
                 folders.Clear();
-                foreach (var m in bob)
+                foreach (var m in names)
                 {
-                    string mb = m.Trim(" \t\r\n".ToCharArray());
-                    if (mb == "INBOX")
+                    string folder = m.Trim(" \t\r\n".ToCharArray());
+                    if (folder == "INBOX")
                     {
                         continue;
                     }
-                    if (mb.Length > 0)
-                        folders.Add(mb);
+                    if (folder.Length > 0)
+                        folders.Add(folder);
                 }
             }
             imap_free(im);

@@ -43,11 +43,11 @@ namespace zalrador
         public void save()
         {
             // Saves through a fresh wrapper that shares the same list, so only "all" is written.
-            Accounts test = new Accounts();
-            test.all = all;
+            Accounts clean = new Accounts();
+            clean.all = all;
 
-            Serializer b = new Serializer();
-            b.SerializeObject(stat.app("accounts.dat"), test);
+            Serializer ser = new Serializer();
+            ser.SerializeObject(stat.app("accounts.dat"), clean);
         }
 
         /// <summary>
@@ -57,36 +57,36 @@ namespace zalrador
         /// </summary>
         public void load()
         {
-            Serializer sb = new Serializer();
+            Serializer ser = new Serializer();
 
-            Accounts test = new Accounts();
+            Accounts loaded = new Accounts();
             all = new List<Account>();
 
             stat.imsg("Accounts load STARTING, READIN accounts.dat.");
             
             try
             {
-                test = (Accounts)sb.DeSerializeObject(stat.app("accounts.dat"));
+                loaded = (Accounts)ser.DeSerializeObject(stat.app("accounts.dat"));
             }
             catch { }
 
-            if (test != null)
-                if (test.all != null)
-                    all = test.all;
+            if (loaded != null)
+                if (loaded.all != null)
+                    all = loaded.all;
 
             if (all == null) return;
 
             foreach (var m in all)
             {
                 stat.imsg("Loadded in account {0}", m.email);
-                foreach (var mb in m.special_get())
+                foreach (var folder in m.special_get())
                 {
-                    stat.imsg("Special folders for this account {0}", mb);
+                    stat.imsg("Special folders for this account {0}", folder);
                 }
                 List<string> list = m.copy_folders();
-                foreach (var mx in list)
+                foreach (var folder in list)
                 {
-                    if (mx == "INBOX")
+                    if (folder == "INBOX")
                     {
                         break;
                     }

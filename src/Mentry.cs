@@ -205,7 +205,7 @@ internal class MboxSerializer
 	/// </summary>
 	public Mbox DeSerializeObject(string filename)
 	{
-        Mbox objectToSerialize;
+        Mbox result;
 
 		Stream stream = null;
 		try
@@ -213,10 +213,10 @@ internal class MboxSerializer
 			stream = File.Open(filename, FileMode.Open);
 			var bFormatter = new BinaryFormatter();
 			bFormatter.AssemblyFormat = System.Runtime.Serialization.Formatters.FormatterAssemblyStyle.Simple;
-			objectToSerialize = (Mbox)bFormatter.Deserialize(stream);
+			result = (Mbox)bFormatter.Deserialize(stream);
 			stream.Close();
 
-			return objectToSerialize;
+			return result;
 		}
 		catch (Exception ex)
 		{
@@ -323,10 +323,10 @@ class Activity
     public string activity;
     public string mid;
     
-    public Activity(string a, string xto, string xmid)
+    public Activity(string xactivity, string xto, string xmid)
     {
         to = xto;
-        activity = a;
+        activity = xactivity;
         mid = xmid;
         if (mid == null) mid = "";
     }

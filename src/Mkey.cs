@@ -36,7 +36,7 @@ namespace zalrador
 		{
 			if (obj == null)
 				return false;
-			else if ((obj.uid == uid) && ((object)obj.mb == (object)mb))
+			else if ((obj.uid == uid) && (obj.mb == mb))
 				return true;
 			else return false;
 		}

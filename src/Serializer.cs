@@ -30,7 +30,7 @@ namespace zalrador
         /// </summary>
         public object DeSerializeObject(string filename)
         {
-            object objectToSerialize;
+            object result;
             try
             {
                 stat.imsg("Deserialize: Read file {0}", filename);
@@ -38,9 +38,9 @@ namespace zalrador
                 {
                     BinaryFormatter formatter = new BinaryFormatter();
                     formatter.AssemblyFormat = System.Runtime.Serialization.Formatters.FormatterAssemblyStyle.Simple;
-                    objectToSerialize = (object)formatter.Deserialize(stream);
+                    result = formatter.Deserialize(stream);
                 }
-                return objectToSerialize;
+                return result;
             }
             catch (Exception x)
             {
