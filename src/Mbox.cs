@@ -193,21 +193,21 @@ namespace zalrador
             }
         }
 		
-        private void cache_todisk(Header m)
+        private void cache_todisk(Header h)
         {
             // A download that was cut short is never written to disk or marked as cached.
-            if (m.header == "DOWNLOAD ABORTED") return;
+            if (h.header == "DOWNLOAD ABORTED") return;
 
 
-            stat.imsg("cache_todisk {0}", m.uid);
+            stat.imsg("cache_todisk {0}", h.uid);
             // The preview text and attachment flag are set before the file is written, from the
             // same raw message.
-            set_body_text(m);
-            set_cached(m.uid);
+            set_body_text(h);
+            set_cached(h.uid);
             Directory.CreateDirectory(get_path(""));
-            string fname=get_path(String.Format("u_{0}.eml",m.uid));
+            string fname=get_path(String.Format("u_{0}.eml",h.uid));
             stat.imsg("mbox: cache: writing message body to {0}", fname);
-            File.WriteAllText(fname, m.header);
+            File.WriteAllText(fname, h.header);
         }
         private void cache_delete(Mentry m)
         {
@@ -451,7 +451,7 @@ namespace zalrador
             return null;
 
         }
-        int lastone = 0;
+        int last_save_check = 0;
 
         public void idle()
         {
@@ -516,11 +516,11 @@ namespace zalrador
                 {
                     // Pending index changes are written at most once every five seconds from this
                     // loop.
-                    if (stat.time() - lastone > 5)
+                    if (stat.time() - last_save_check > 5)
                     {
                         if (need_save)
                             save("idle_loop");
-                        lastone = stat.time();
+                        last_save_check = stat.time();
                     }
                     if (myimap.nnew > 0)
                     {
@@ -539,7 +539,7 @@ namespace zalrador
 
             }
         }
-        void find_add(Mentry e)
+        void find_add(Mentry entry)
         { 
           // The whole insert runs under this folder's lock, and recent.msgs is locked inside it.
           // Any code that takes these two locks should take them in the same order.
@@ -549,12 +549,12 @@ namespace zalrador
             {
                 // A uid already in the index is ignored, so repeated notifications do not create
                 // duplicates.
-                if (e.uid == m.uid) return;
+                if (entry.uid == m.uid) return;
             }
-            e.isnew = true;
-            stat.imsg("mbox: find_add: ADding a 'new' message to the index uid {0}", e.uid);
-            already_locked_add(e);
-            if(e.uid>lastuid)lastuid=e.uid;
+            entry.isnew = true;
+            stat.imsg("mbox: find_add: ADding a 'new' message to the index uid {0}", entry.uid);
+            already_locked_add(entry);
+            if(entry.uid>lastuid)lastuid=entry.uid;
             modified++;
             stat.imsg("modified: by  find_add call");
 
@@ -570,7 +570,7 @@ namespace zalrador
                 stat.imsg("Adding the entry to the recent mailbox");
                 lock (recent.msgs)
                 {
-                    recent.msgs.Add(e);
+                    recent.msgs.Add(entry);
 
                 }
                 recent.modified++; 
@@ -616,7 +616,7 @@ namespace zalrador
 
         public void set_new()
         {
-            bool nn = false;
+            bool any_new = false;
             lock (msgs)
             {
                 foreach (Mentry m in msgs)
@@ -624,13 +624,13 @@ namespace zalrador
                     // Background is told only when some entry is both unread and new.
                     if ((!m.flags_seen) && m.isnew)
                     {
-                        nn = true;
+                        any_new = true;
                     }
                 }
             }
             save("noidea");
 
-            if (nn)  Background.set_new();
+            if (any_new)  Background.set_new();
         }
         /// <summary>
         /// Headers from the given uid upward are added. Bodies are fetched on the same connection,
@@ -661,13 +661,13 @@ namespace zalrador
             msgs.Sort((p1, p2) => (p1.uid -p2.uid));// Reverse can't work here as it messes up the index math qquite badly.
         }
 
-        void idle_events(string cmd, int b, bool seen, bool deleted, bool answered,bool forwarded)
+        void idle_events(string cmd, int seqnum, bool seen, bool deleted, bool answered,bool forwarded)
         {
             // This converts a server sequence number into a list position. With imap_base 400 and
             // msg_base 10, server message 405 lands at position 15. It only holds while msgs stays
             // sorted by uid and matches the server order from msg_base on.
-            int a = b - imap_base + msg_base;
-            stat.imsg("idle event callback {0} {1}-->{2} seen={3}", cmd, b, a,seen);
+            int pos = seqnum - imap_base + msg_base;
+            stat.imsg("idle event callback {0} {1}-->{2} seen={3}", cmd, seqnum, pos,seen);
             int i = 0;
             lock (msgs)
             {
@@ -676,31 +676,30 @@ namespace zalrador
                 // works because uids are non-negative and far below int overflow.
                 sort_msgs();  // not sure about this one, but we do suffer through rearrangement of uids, so lets get a sane ordering here.
 
-                foreach (Mentry gg in msgs)
+                foreach (Mentry m in msgs)
                 {
-                    Mentry g1 = gg;
-                    stat.imsg("Mentry1 {0} uid {1} imap_base {2} msg_base {3}", i,g1.uid,imap_base,msg_base);
+                    stat.imsg("Mentry1 {0} uid {1} imap_base {2} msg_base {3}", i,m.uid,imap_base,msg_base);
 
                     i++;
                 } 
                 if (cmd == "flags")
                 {
-                    if ((a >= 0) && (a < msgs.Count()))
+                    if ((pos >= 0) && (pos < msgs.Count()))
                     {
-                        msgs[a].flags_seen = seen;
-                        msgs[a].flags_deleted = deleted;
-                        msgs[a].flags_answered = answered;
-                        msgs[a].flags_forwarded = forwarded;
+                        msgs[pos].flags_seen = seen;
+                        msgs[pos].flags_deleted = deleted;
+                        msgs[pos].flags_answered = answered;
+                        msgs[pos].flags_forwarded = forwarded;
                         modified++;
                         // A message that becomes seen or deleted must no longer count as pending.
-                        if (seen || deleted) Background.clear_if_pending(this, msgs[a].uid);
+                        if (seen || deleted) Background.clear_if_pending(this, msgs[pos].uid);
                     }
                 }
                 if (cmd == "expunge")
                 {
                     // An expunge below our base shifts every later server number down by one, so
                     // only imap_base moves. The local list is left as it is.
-                    if (b < imap_base)
+                    if (seqnum < imap_base)
                     {
                         imap_base -= 1; // happens when messags that preceed us are removed.
                     }
@@ -708,19 +707,18 @@ namespace zalrador
                     {
                         // Positions outside the list are ignored, so flag and expunge events for
                         // messages never fetched into the index change nothing.
-                        if ((a >= 0) && (a < msgs.Count()))
+                        if ((pos >= 0) && (pos < msgs.Count()))
                         {
-                            Background.clear_if_pending(this, msgs[a].uid);
-                            msgs.RemoveAt(a);
+                            Background.clear_if_pending(this, msgs[pos].uid);
+                            msgs.RemoveAt(pos);
                             modified++;
                         }
                     }
                 }
                 i = 0;
-                foreach (Mentry gg in msgs)
+                foreach (Mentry m in msgs)
                 {
-                    Mentry g1 = gg;
-                    stat.imsg("Mentry2 {0} uid {1} imap_base {2} msg_base {3}", i, g1.uid, imap_base, msg_base);
+                    stat.imsg("Mentry2 {0} uid {1} imap_base {2} msg_base {3}", i, m.uid, imap_base, msg_base);
                     i++;
                 } 
             }
@@ -756,9 +754,8 @@ namespace zalrador
                 int i;
                 i = 0;
                 stat.imsg("merge_messages: step1");
-                foreach (Mentry m1 in msgs)
+                foreach (Mentry m in msgs)
                 {
-                    Mentry m = m1;
                     // Every entry starts unmarked. Step 2 marks those the server returned, so step
                     // 3 can find the ones it did not.
                     m.used = false;   // this is needed to eliminate the old message - if it is in a range that we actually 
@@ -776,9 +773,8 @@ namespace zalrador
 
                 i = 0;
                 stat.imsg("merge_messages: step2, first msg we know of={0}", first);
-                foreach (Header h1 in headers)
+                foreach (Header h in headers)
                 {
-                    Header h = h1;
                     bool found = false;
                     i++;
                     prog.progress_text=String.Format("Merge Part2 {0}", i);
@@ -786,8 +782,7 @@ namespace zalrador
                     // that matches msg_base.
                     if (base_start < 0) base_start = h.imap_base;
 
-                    foreach(Mentry m12 in msgs) {
-                        Mentry m= m12;
+                    foreach(Mentry m in msgs) {
                         if (m.uid == h.uid)
                         {
                             m.used = true;
@@ -803,8 +798,7 @@ namespace zalrador
                 stat.imsg("merge_messages: step3");
 
                 prog.progress_text=String.Format("Merge Part3 {0}",i++);
-                foreach (Mentry m13 in msgs) {
-                    Mentry m = m13;
+                foreach (Mentry m in msgs) {
                     if (!m.used)
                     {
                         // Entries inside the returned window that are simply missing from the
@@ -819,8 +813,7 @@ namespace zalrador
                 i = 0;
                 stat.imsg("merge_messages: step4");
 
-                foreach (Mentry m14 in deleted){
-                    Mentry m = m14;
+                foreach (Mentry m in deleted){
                     prog.progress_text=String.Format("Merge Part4 {0}",i++);
                     cache_delete(m);
                     msgs.Remove(m);
@@ -961,13 +954,13 @@ namespace zalrador
 
             stat.imsg("imap_search starting {0} login", wanted);
             string err;
-            Imap m = ac.imap_login("mbox:search", out err);
-            if (m == null) return;
+            Imap im = ac.imap_login("mbox:search", out err);
+            if (im == null) return;
                     progress_text = String.Format("Searching select");
-                    m.select(imfoldername);
+                    im.select(imfoldername);
                     stat.imsg("imap_search starting {0} searching", wanted);
-                    search_selected(m, wanted, isfulltext, out progress_text);
-                    ac.imap_free(m);
+                    search_selected(im, wanted, isfulltext, out progress_text);
+                    ac.imap_free(im);
         }
 
 
@@ -1120,20 +1113,18 @@ namespace zalrador
         {
             int n = 0;
             int end_uid = 0;
-            StringBuilder ss = new StringBuilder();
-            foreach (Mentry x in mymsgs)
+            StringBuilder uidset = new StringBuilder();
+            foreach (Mentry m in mymsgs)
             {
-                Mentry m = x;
                 if (end_uid < m.uid) end_uid = m.uid;
             }
             stat.imsg("get_bodies_fast enduid {0}", end_uid);
             progress_text = "get_bodies_fast step 1";
-            foreach (Mentry x in mymsgs)
+            foreach (Mentry m in mymsgs)
             {
-                Mentry m=x;
-                // Only uids within 100 of the newest local uid are batched. Entries over 50000
+                // Only uids within GET_SMALL of the newest local uid are batched. Entries over 50000
                 // bytes, entries already cached, and entries marked noauto are skipped.
-                if (m.uid < (end_uid - 100)) continue;
+                if (m.uid < (end_uid - GET_SMALL)) continue;
 
                 if (m.noauto) continue;
                 if (m.size > 50000) continue;
@@ -1142,8 +1133,8 @@ namespace zalrador
                 n++;
 
                 // Uids are joined with commas into one IMAP sequence set.
-                if (n > 1) ss.AppendFormat(",");
-                ss.AppendFormat("{0}", m.uid);
+                if (n > 1) uidset.AppendFormat(",");
+                uidset.AppendFormat("{0}", m.uid);
 
                 // The break comes after the append, so one batch holds at most 201 uids.
                 if (n > 200)
@@ -1158,14 +1149,14 @@ namespace zalrador
             stat.imsg("Get bodies fast, getting {0} messages", n);
         
             // body.peek[] fetches the whole message without setting the server's seen flag.
-            List<Header> hl = xm.fetch_list(ss.ToString(), "body.peek[]");
+            List<Header> hl = xm.fetch_list(uidset.ToString(), "body.peek[]");
             if (hl == null) return;
             stat.imsg("Got {0} responses",hl.Count());
-            int ccc = 0;
+            int nsent = 0;
             foreach (Header h in hl)
             {
                 stat.imsg("Sending first header {0} {1}", h.uid, Background.do_exit);
-                progress_text = String.Format("get_bodies_fast {0}", ccc++);
+                progress_text = String.Format("get_bodies_fast {0}", nsent++);
                 // An application exit stops the batch. Bodies already written stay cached.
                 if (Background.do_exit) {break;}
                 cache_todisk(h);
@@ -1222,15 +1213,13 @@ namespace zalrador
 
                 get_bodies_fast(xm, mymsgs, out progress_text);
 
-                foreach (Mentry x in mymsgs)
+                foreach (Mentry m in mymsgs)
                 {
-                    Mentry m = x;
                     if (end_uid < m.uid) end_uid = m.uid;
                 }
                 stat.imsg("bodies after {0}", end_uid);
-                foreach (Mentry x in mymsgs)
+                foreach (Mentry m in mymsgs)
                 {
-                    Mentry m = x;
                     if (Background.do_exit || (ab != null && ab.do_abort))
                     {
                         break;
@@ -1240,7 +1229,7 @@ namespace zalrador
                     if (m.noauto) continue;
                     // The per-message pass takes the same recent window as the fast batch, but
                     // allows bodies up to 350000 bytes.
-                    if (m.uid < (end_uid-100)) continue;
+                    if (m.uid < (end_uid-GET_SMALL)) continue;
                     if (m.size > 350000) continue;
 
                     progress_text=String.Format("Get body {0}/{1} size {2}", n, nt, stat.nice_size(m.size));
@@ -1258,9 +1247,8 @@ namespace zalrador
                 // already-cached entries are excluded.
                 if (do_large)
                 {
-                    foreach (Mentry x in mymsgs)
+                    foreach (Mentry m in mymsgs)
                     {
-                        Mentry m = x;
                         if (Background.do_exit || (ab != null && ab.do_abort))
                         {
                             break;
@@ -1382,9 +1370,8 @@ namespace zalrador
             int i = 0;
             lock (msgs)
             {
-                foreach (Mentry mm in msgs)
+                foreach (Mentry m in msgs)
                 {
-                    Mentry m = mm;
                     // x is a list position. A position out of range changes nothing.
                     if (x == i)
                     {
@@ -1516,10 +1503,10 @@ namespace zalrador
                 // Every account and folder pair must have a single Mbox. findadd looks up existing
                 // boxes before constructing, so this throw only fires on a second direct
                 // construction.
-                foreach (Mbox m in boxes)
+                foreach (Mbox mb in boxes)
                 {
-                    if (m.ac == this.ac)
-                        if (foldername == m.foldername)
+                    if (mb.ac == this.ac)
+                        if (foldername == mb.foldername)
                         {
                             throw (new IndexOutOfRangeException());
                         }
