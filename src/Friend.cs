@@ -68,8 +68,7 @@ namespace zalrador
 	/// friend goes offline.
 	/// </summary>
 	public bool isonline { get { 
-		int xtime2 = stat.time();
-		int age = xtime2 - time;
+		int age = stat.time() - time;
 		if (state == "online") {
 		    if (age > 360 ) state = "offline";   // server time out is 5 minutes
 		}
@@ -96,16 +95,15 @@ namespace zalrador
 	    // empty list.
 	    if (lists == null) lists = "";
 	    string[] l = lists.Split(",".ToCharArray());
-	    List<string> alllists = l.ToList();
-	    return alllists;
+	    return l.ToList();
 	}
 
 	public void list_add(string x) {
 
-	    var xx = get_lists();
-	    if (xx.Contains(x)) return;
-	    xx.Add(x);
-	    lists_set(xx);
+	    var slist = get_lists();
+	    if (slist.Contains(x)) return;
+	    slist.Add(x);
+	    lists_set(slist);
 	    stat.imsg("list_add: result is {0}", lists);
 	}
 
@@ -124,7 +122,6 @@ namespace zalrador
 	public void list_remove(string x) {
 
 	    var slist = get_lists();
-	    StringBuilder sb = new StringBuilder();
 	    if (!slist.Contains(x)) return;
 	    slist.Remove(x);
 	    lists_set(slist);
@@ -305,8 +302,7 @@ namespace zalrador
 
 
 	public string nameandemail() {
-	    var s = String.Format("{0} <{1}>", anyname(), email);
-	    return s;
+	    return String.Format("{0} <{1}>", anyname(), email);
 	}
 	
 	public void set(int xuid, int xtime, string xemail, string xdevname,

@@ -47,11 +47,11 @@ namespace zalrador
 	public void save() {
 	    // A fresh Friends is serialized so only the list and nextuid are written. It shares the
 	    // same list object, and GetObjectData takes the lock again while writing.
-	    var xx = new Friends();
+	    var copy = new Friends();
 	    lock(all) {
-		xx.all = all;
+		copy.all = all;
 	    }
-	    xx.nextuid = nextuid;
+	    copy.nextuid = nextuid;
 	    // The file is written under a new name first and moved into place only after Serialize
 	    // succeeds, so a failed write leaves the previous friends.dat in place.
 	    string fname = get_path("friends.dat_new");
@@ -59,7 +59,7 @@ namespace zalrador
 	    try {
 		using (Stream str = File.Open(fname, FileMode.Create)) {
 		    BinaryFormatter bin = new BinaryFormatter();
-		    bin.Serialize(str, xx);
+		    bin.Serialize(str, copy);
 		}
 		File.Delete(get_path("friends.dat"));
 		File.Move(fname, get_path("friends.dat"));
@@ -74,13 +74,13 @@ namespace zalrador
 	// so we trim on disk reading.
 
         private void repair() {
-		foreach (var xx in all) {
-			xx.email = xx.email.Trim();
+		foreach (var f in all) {
+			f.email = f.email.Trim();
 		}
 	}
 
 	public bool load() {
-	    Friends xx = new Friends();
+	    Friends loaded = new Friends();
 	    string fname = get_path("friends.dat");
 	    stat.imsg("friends:load {0}", fname);
 	    try {
@@ -89,10 +89,10 @@ namespace zalrador
 		    // The binder limits deserialization to the friend list types, and any other type in
 		    // the file makes the load fail.
 		    bin.Binder = new FriendsBinder();
-		    xx = bin.Deserialize(str) as Friends;
+		    loaded = bin.Deserialize(str) as Friends;
 		}
-		all = xx.all;
-		nextuid = xx.nextuid;
+		all = loaded.all;
+		nextuid = loaded.nextuid;
 
 	    } catch (Exception ex ) {
 		stat.imsg("could not read friends.dat {0}", ex.ToString());
@@ -161,14 +161,12 @@ namespace zalrador
 	    List<Friend> deletelist = new List<Friend>();
 	    lock(all) {
 		foreach (Friend f in all) { 
-		    var p = f;
-		    if (p.todelete) deletelist.Add(p);
+		    if (f.todelete) deletelist.Add(f);
 		}
 		// Removal is done in a second pass because a List cannot be changed while a foreach is
 		// enumerating it.
 		foreach (Friend f in deletelist) { 
-		    var p = f;
-		    all.Remove(p);
+		    all.Remove(f);
 		}
 	    }
 	}
@@ -205,13 +203,13 @@ namespace zalrador
 	    stat.imsg("favourite {0} found {1} matches", email, matches);
 	}
 
-	public bool exists(string zemail)
+	public bool exists(string email)
 	{
 	    lock(all) {
 		foreach (Friend f in all) { 
 		    // This match ignores case, but add, favourite, unfriend and the callbacks compare
 		    // emails exactly.
-		    if ( f.email.Equals(zemail, StringComparison.OrdinalIgnoreCase ) ) {
+		    if ( f.email.Equals(email, StringComparison.OrdinalIgnoreCase ) ) {
 			return true;
 	    }
 		}
@@ -229,13 +227,13 @@ namespace zalrador
 	{
 	    // Shallow copy: the list is new, but the Friend objects are shared, so changes to them
 	    // reach the live list.
-	    List<Friend> xx = new List<Friend>();
+	    List<Friend> copy = new List<Friend>();
 	    lock(all) {
 		foreach (Friend x in all) {
-		    xx.Add(x);
+		    copy.Add(x);
 		}
 	    }
-	    return xx;
+	    return copy;
 	}
 
 	///////////////////////////////////////////////////
@@ -482,7 +480,7 @@ namespace zalrador
 	    stat.imsg("cbwho: called with email {0} and ret {1} {2}", 
 		      email, ret, pic);
 	    lock(all) {
-		x = all.Find(xx => { if (xx.email == email) return true; else return false; } );
+		x = all.Find(f => { if (f.email == email) return true; else return false; } );
 		if (x != null) {
 		    x.ret = ret;
 		    x.pic = stat.atoi(pic);   
@@ -534,7 +532,7 @@ namespace zalrador
 	    if (activity != "" ) Background.add_event(email, activity, mid);
 
 	    lock(all) {
-		x = all.Find(xx => { if (xx.email == email) return true; else return false; } );
+		x = all.Find(f => { if (f.email == email) return true; else return false; } );
 		if (x != null) {
 		    x.set(time, email, devname, pic, state, activity);
 		    Background.set_changed();
@@ -553,8 +551,7 @@ namespace zalrador
 
 	    stat.imsg("get_pictures called");
 
-	    foreach (Friend f1 in xfriends) {
-		var f = f1;
+	    foreach (Friend f in xfriends) {
 		if (f.pic > 0)
 		    if (f.picshown != f.pic )	
 			f.gotimage = false;
@@ -568,8 +565,7 @@ namespace zalrador
 
 	    int ngot = 0;
 	    if (dowork) {
-		foreach (Friend f1 in xfriends) {
-		    var f = f1;
+		foreach (Friend f in xfriends) {
 		    if (f.pic > 0)
 			if (!f.gotimage) {
 			    if ( on.get_picture(f.email) ) {

@@ -18,7 +18,7 @@ namespace zalrador
     {
 
         public delegate void cbtype(int time, string email, string devname, int pic, string state, string activity, string mid);
-        public delegate void cbtype2(string email, string ret, string pic);
+        public delegate void cbtype_who(string email, string ret, string pic);
         int sid;
         static bool need_activate = false;
 
@@ -41,7 +41,7 @@ namespace zalrador
         bool poll_done;
         bool poll_pending;
         cbtype cbdel;
-        cbtype2 cbdel2;
+        cbtype_who cbdel_who;
 
         public static bool is_need_activate()
         {
@@ -64,7 +64,7 @@ namespace zalrador
                 // The callback is set once per process. ServicePointManager is global, so it
                 // replaces whatever callback was there before for every request the program makes.
                 // It accepts a certificate only when it has no policy errors.
-                ServicePointManager.ServerCertificateValidationCallback = (a, b, c, d) => d == SslPolicyErrors.None;
+                ServicePointManager.ServerCertificateValidationCallback = (sender, certificate, chain, errors) => errors == SslPolicyErrors.None;
                 done_setup = true;
             }
             return true;
@@ -273,18 +273,18 @@ namespace zalrador
             return true;
         }
 
-        public void set_callback_who(cbtype2 x)
+        public void set_callback_who(cbtype_who x)
         {
-            cbdel2 = x;
+            cbdel_who = x;
         }
         /// <summary>
-        /// This sets the shared cbdel2 to whodel, and cbdel2 then stays set after the call. Only
+        /// This sets the shared cbdel_who to whodel, and cbdel_who then stays set after the call. Only
         /// favourites are asked about. Each reply line "* u" calls whodel with the email, result
         /// and picture fields.
         /// </summary>
-        public bool who_friends(List<Friend> friends, cbtype2 whodel)
+        public bool who_friends(List<Friend> friends, cbtype_who whodel)
         {
-            cbdel2 = whodel;
+            cbdel_who = whodel;
             string url = string.Format("{0}/on", server);
             stat.imsg("send_Friends...");
 
@@ -429,7 +429,7 @@ namespace zalrador
             {
                 if (w[1] == "u")
                 {
-                    cbdel2(get_param(w, "e"), get_param(w, "result"), get_param(w, "pic"));
+                    cbdel_who(get_param(w, "e"), get_param(w, "result"), get_param(w, "pic"));
                 }
             }
 
@@ -594,15 +594,15 @@ namespace zalrador
             return true;
         }
         
-        public bool send_activity(string xstate, string to, string mid)
+        public bool send_activity(string xactivity, string to, string mid)
         {
-            if (xstate == null)
+            if (xactivity == null)
                 return true;
             if (to == null)
                 return true;
-            stat.imsg("SEND_activity: {0} to user {1}", xstate, to);
+            stat.imsg("SEND_activity: {0} to user {1}", xactivity, to);
 
-            string url = string.Format("{0}/on?cmd=setact&activity={1}&to={2}&mid={3}", server, stat.url_encode(xstate), stat.url_encode(to), stat.url_encode(mid));
+            string url = string.Format("{0}/on?cmd=setact&activity={1}&to={2}&mid={3}", server, stat.url_encode(xactivity), stat.url_encode(to), stat.url_encode(mid));
             stat.imsg("Sent setact {0}", url);
 
             WebGetRequest r = new WebGetRequest(url, user, pass);
