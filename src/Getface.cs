@@ -107,16 +107,16 @@ namespace zalrador
         private System.ComponentModel.IContainer components = null;
 
 
-        public Getface(Image bob)
+        public Getface(Image photo)
         {
             InitializeComponent();
             Cursor = Cursors.Cross;
             DoubleBuffered = true;
 
-            original = bob;
+            original = photo;
             // The picture box holds a resized copy, so rect is in display coordinates while
             // original stays full size for the crop.
-            pic.Image = stat.image_resize_simple(bob, new Size(400,400), out scaled);
+            pic.Image = stat.image_resize_simple(photo, new Size(400,400), out scaled);
         }
 
         private void Getface_Load(object sender, EventArgs e)
@@ -172,15 +172,15 @@ namespace zalrador
                 // Inverts the display scale, e.g. a 0.5 shrink becomes 2.0, so a 100 px display
                 // square becomes 200 px in the original.
                 double inverse = 1.0/scaled;
-                Rectangle bob = new Rectangle();
-                bob.X = (int)(rect.X * inverse);
-                bob.Y = (int)(rect.Y * inverse);
-                bob.Width = (int)(rect.Width * inverse);
-                bob.Height = (int)(rect.Height * inverse);
+                Rectangle crop = new Rectangle();
+                crop.X = (int)(rect.X * inverse);
+                crop.Y = (int)(rect.Y * inverse);
+                crop.Width = (int)(rect.Width * inverse);
+                crop.Height = (int)(rect.Height * inverse);
 
                 // DialogResult is set only after a successful crop; on an exception the dialog
                 // stays open and faceonly keeps its previous value.
-                faceonly = stat.image_crop(original, bob);
+                faceonly = stat.image_crop(original, crop);
                 this.DialogResult = DialogResult.OK;
             }
             catch (Exception x)
