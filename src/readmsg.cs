@@ -713,7 +713,7 @@ namespace zalrador
 		}
 		private void reset_search_combo()
 		{
-			List<string> e2 = new List<string>();
+			List<string> addresses = new List<string>();
 			
 			foreach (Mentry me in formmb.clone_msgs())
 			{
@@ -735,9 +735,9 @@ namespace zalrador
 				{
 					if (from.Length == 0)
 						continue;
-					if (!e2.Exists(x => (x == from)))
+					if (!addresses.Exists(x => (x == from)))
 					{
-						e2.Add(from);
+						addresses.Add(from);
 					}
 				}
 			}
@@ -785,24 +785,24 @@ namespace zalrador
 			list.EndUpdate();
 			stat.ResumeDrawing(list);
 		}
-		private bool search_match(Mentry e)
+		private bool search_match(Mentry me)
 		{
 			string x;
 			x = search.Text;
 			if (x.Length == 0)
 				return true;
-			else if (Contains(e.env_from, x))
+			else if (Contains(me.env_from, x))
 				return true;
 			else
 			{
-				for (int xi = 0; xi < e.headers.Count(); xi++)
+				for (int xi = 0; xi < me.headers.Count(); xi++)
 				{
 					string h0, h1;
-					e.headers.get(xi, out h0, out h1);
+					me.headers.get(xi, out h0, out h1);
 					if (Contains(h1, x))
 						return true;
 				}
-				if (e.search_match)
+				if (me.search_match)
 					return true;
 				return false;
 			}
@@ -926,9 +926,8 @@ namespace zalrador
 			List<string> f = header.ToList();
 			f.AddRange(fa2);
 			stat.imsg("folder_important");
-			foreach (string xf in f)
+			foreach (string str in f)
 			{
-				String str = xf;
 				ToolStripMenuItem newfolder = new ToolStripMenuItem(str, null, runevent);
 				newfolder.Tag = new MenuTag(me, str);
 				if (curfolder != "")
@@ -948,9 +947,8 @@ namespace zalrador
 			List<ToolStripItem> soloadd = new List<ToolStripItem>();
 
 
-			foreach (string xf in fa)
+			foreach (string str in fa)
 			{
-				String str = xf;
 				bool is_header = false;
 				for (int i = 0; i < header.Length; i++)
 					if (header[i] == str)
@@ -970,11 +968,11 @@ namespace zalrador
 				return;
 			stat.imsg("folder_Accounts");
 			// Ok, now do accounts.
-			Accounts z = Background.ac;
+			Accounts accounts = Background.ac;
 			ToolStripItem ti;
 			ti = new ToolStripSeparator();
 			col.Add(ti);
-			foreach (Account aa in z.all)
+			foreach (Account aa in accounts.all)
 			{
 
 				string ss = String.Format("{0}", aa.email);
@@ -986,15 +984,13 @@ namespace zalrador
 				xm.DropDownItems.Add(sub);
 				stat.imsg("folder_Accounts-folders");
 				soloadd.Clear();
-				List<string> foldea;
-				foldea = aa.copy_folders();
-				foldea.Sort();
-				foreach(string foldeaqq in foldea)
+				List<string> folders;
+				folders = aa.copy_folders();
+				folders.Sort();
+				foreach(string folder in folders)
 				{
-					string ax;
-					ax = foldeaqq;
-					ToolStripMenuItem sub2 = new ToolStripMenuItem(ax, null, runevent);
-					sub2.Tag = new MenuTag(aa, ax);
+					ToolStripMenuItem sub2 = new ToolStripMenuItem(folder, null, runevent);
+					sub2.Tag = new MenuTag(aa, folder);
 					soloadd.Add(sub2);
 				}
 				
@@ -1049,9 +1045,8 @@ namespace zalrador
 				col.Add(newfolder1);
 			}
 			stat.imsg("folder_important");
-			foreach (string xf in f)
+			foreach (string str in f)
 			{
-				String str = xf;
 				ToolStripMenuItem newfolder = new ToolStripMenuItem(str, null, runevent);
 				newfolder.Tag = new MenuTag(me, str);
                 newfolder.MouseUp += new MouseEventHandler(click_event);
@@ -1074,9 +1069,8 @@ namespace zalrador
 			List<ToolStripItem> soloadd = new List<ToolStripItem>();
             ToolStripMenuItem submenu_folder = null;
             string submenu_folder_topdir = "";
-			foreach (string xf in fa)
+			foreach (string str in fa)
 			{
-				String str = xf;
 				bool is_header = false;
 				for (int i = 0; i < header.Length; i++)
 					if (header[i] == str)
@@ -1117,13 +1111,13 @@ namespace zalrador
 				return;
 			stat.imsg("folder_Accounts");
 			// Ok, now do accounts.
-			Accounts z = Background.ac;
+			Accounts accounts = Background.ac;
 			ToolStripItem ti;
 			ti = new ToolStripSeparator();
 			col.Add(ti);
-			foreach (Account aa in z.all)
+			foreach (Account aa in accounts.all)
 			{
-				if (aa == z.primary())
+				if (aa == accounts.primary())
 					continue;
 				string ss = String.Format("{0}", aa.email);
 				ToolStripMenuItem xm = new ToolStripMenuItem(ss, null, null, ss);
@@ -1135,30 +1129,26 @@ namespace zalrador
 				xm.DropDownItems.Add(sub);
 				stat.imsg("folder_Accounts-folders");
 				soloadd.Clear();
-				List<string> foldea;
-				foldea = aa.copy_folders();
-				foldea.Sort();
-				foreach (string foldeaqq in foldea)
+				List<string> folders;
+				folders = aa.copy_folders();
+				folders.Sort();
+				foreach (string folder in folders)
 				{
-					string ax;
-					ax = foldeaqq;
-					ToolStripMenuItem xsub = new ToolStripMenuItem(ax, null, runevent);
-					xsub.Tag = new MenuTag(aa, ax);
+					ToolStripMenuItem xsub = new ToolStripMenuItem(folder, null, runevent);
+					xsub.Tag = new MenuTag(aa, folder);
 					xsub.MouseUp += new MouseEventHandler(click_event);
 					soloadd.Add(xsub);
 				}
 
 				xm.DropDownItems.AddRange(soloadd.ToArray());
 				col.Add(xm);
-				foreach (string foldeaqq in aa.special_get())
+				foreach (string folder in aa.special_get())
 				{
-					string ax;
-					ax = foldeaqq;
-					ToolStripMenuItem sub2 = new ToolStripMenuItem(ax, null, runevent);
-					sub2.Tag = new MenuTag(aa, ax);
+					ToolStripMenuItem sub2 = new ToolStripMenuItem(folder, null, runevent);
+					sub2.Tag = new MenuTag(aa, folder);
 					sub2.MouseUp += new MouseEventHandler(click_event);
 					set_button(sub2);
-					if (ax == curfolder && formmb.ac == aa)
+					if (folder == curfolder && formmb.ac == aa)
 					{
 
 						sub2.BackgroundImage = zalrador.Properties.Resources.but3;
@@ -1433,8 +1423,7 @@ namespace zalrador
 		private void do_ok()
 		{
 			bool did_find_next = false;
-			readmsg x = this;
-			stat.imsg("DO_OK: ACTION IS {0}", x.todo);
+			stat.imsg("DO_OK: ACTION IS {0}", todo);
 			find_next(false);
 			stat.imsg("DO_OK: FIND_NEXT2");
 			if (find_next_msg != null)
@@ -1449,15 +1438,15 @@ namespace zalrador
 				if (m != null)
 				Background.set_activity("Done", m.from, m.mid);
 			sent_reading = false;
-			if (x.todo == myaction.Isspam)
+			if (todo == myaction.Isspam)
 			{
 				move_selected("Spam");
 			}
-			if (x.todo == myaction.Delete)
+			if (todo == myaction.Delete)
 			{
 				move_selected("Trash");
 			}
-			if (x.todo == myaction.Done)
+			if (todo == myaction.Done)
 			{
 				move_selected("Done");
 				// A popup showing only the message pane hides itself and allows closing after Done
@@ -1491,10 +1480,10 @@ namespace zalrador
 						}
 				}
 			}
-			if (x.todo == myaction.Seen)
+			if (todo == myaction.Seen)
 			{
 			}
-			if (x.todo == myaction.Remind)
+			if (todo == myaction.Remind)
 				if (mentry != null)
 				{
 					string subj;
@@ -1509,8 +1498,8 @@ namespace zalrador
 
 					// The reminder is queued by the message's own folder name and uid, and the
 					// message is then hidden from this list until hide_list is cleared.
-					Background.que_remind(mentry.mb.foldername, mentry.uid, x.get_remind_time(),
-						x.get_repeat_time(), subj);
+					Background.que_remind(mentry.mb.foldername, mentry.uid, get_remind_time(),
+						get_repeat_time(), subj);
 					vanish(mentry);
 					open_next();
 				}
@@ -1525,8 +1514,6 @@ namespace zalrador
 		private void do_reply(bool doall)
 		{
 			Mbox mb = null;
-			readmsg me = this;
-			mainform owner1 = owner;
 
 			sent_reading = false;
 			if (m == null)
@@ -1553,7 +1540,7 @@ namespace zalrador
 			{
 				tmessage = stat.html_to_text(m.html.ToString());
 			}
-			owner1.popup_send_message(send_to, mb, mentry, this.msg, tmessage, sendmail.Mode.Normal);
+			owner.popup_send_message(send_to, mb, mentry, this.msg, tmessage, sendmail.Mode.Normal);
 			todo = myaction.Seen;
 			do_ok();
 
@@ -1562,7 +1549,6 @@ namespace zalrador
 		{
 			bool replytoall = false;
 			stat.imsg("REPLY BUTTON PRESSED");
-			mainform owner1 = owner;
 
 			if (m == null)
 				return;
@@ -1904,7 +1890,7 @@ namespace zalrador
 		/// </summary>
 		public void update_itemsx()
 		{
-			List<Mentry> e = formmb.clone_msgs();
+			List<Mentry> entries = formmb.clone_msgs();
 			bool xany = false;
 			Dictionary<Mkey, Mentry> ld = new Dictionary<Mkey, Mentry>();
 			int nset = 0;
@@ -1912,13 +1898,13 @@ namespace zalrador
 			List<ListViewItem> remove_items = new List<ListViewItem>();
 			stat.imsg("update_items running =================");
 			/* Scan list of index and delete unused or removed uids */
-			foreach (Mentry m in e)
+			foreach (Mentry m in entries)
 			{
 				// used marks which folder entries already have a row. Anything still false after
 				// the scan is treated as new.
 				m.used = false;
 			}
-			foreach (Mentry m in e)
+			foreach (Mentry m in entries)
 			{
 				try
 				{
@@ -1934,7 +1920,7 @@ namespace zalrador
 			{
 
 				Mentry d = (Mentry)li.Tag;
-				bool xxx = false;
+				bool keep = false;
 
 				Mentry m = null;
 				try
@@ -1960,7 +1946,7 @@ namespace zalrador
 					{
 						continue;
 					}
-					xxx = true;
+					keep = true;
 					if (m.flags_seen != d.flags_seen ||
 					m.flags_answered != d.flags_answered ||
 					m.flags_opened != d.flags_opened ||
@@ -1974,12 +1960,12 @@ namespace zalrador
 						li.Tag = new Mentry(m);
 					}
 				}
-				if (!xxx)
+				if (!keep)
 				{
 					remove_items.Add(li);
 				}
 			}
-			foreach (Mentry m in e)
+			foreach (Mentry m in entries)
 			{
 				if (m.used && m.flags_deleted)
 				{
@@ -1996,7 +1982,7 @@ namespace zalrador
 				list.Items.Remove(li);
 			}
 			/* Scan for new and add to end */
-			foreach (Mentry m in e)
+			foreach (Mentry m in entries)
 			{
 				if (hide_uid(m))
 				{
@@ -2320,8 +2306,8 @@ namespace zalrador
 		private void list_open(object sender, MouseEventArgs e)
 		{
 			int count = 0;
-			System.Windows.Forms.ListView.SelectedListViewItemCollection cnt = list.SelectedItems;
-			foreach (ListViewItem item in cnt)
+			System.Windows.Forms.ListView.SelectedListViewItemCollection selected = list.SelectedItems;
+			foreach (ListViewItem item in selected)
 				count++;
 			if (count != 1)
 				return;
@@ -2331,7 +2317,7 @@ namespace zalrador
 				me2 = (Mentry)(item.Tag);
 			}
 
-			foreach (ListViewItem item in cnt)
+			foreach (ListViewItem item in selected)
 			{
 				Mentry m;
 				m = (Mentry)(item.Tag);
@@ -2522,10 +2508,10 @@ namespace zalrador
 				{
 					try
 					{
-						string xxa = he.OuterHtml;
+						string html = he.OuterHtml;
 						int i;
-						i = xxa.IndexOf("href=", 0, StringComparison.OrdinalIgnoreCase);
-						string s2= xxa.Substring(i + 6);
+						i = html.IndexOf("href=", 0, StringComparison.OrdinalIgnoreCase);
+						string s2= html.Substring(i + 6);
 						i = s2.IndexOf('"');
 						s2 = s2.Substring(0, i);
 						hover.Text = s2;
@@ -2731,8 +2717,7 @@ namespace zalrador
 			{
 				if (Background.has_message())
 				{
-					AMessage amt = Background.pending_last();
-					find_next_msg = amt;
+					find_next_msg = Background.pending_last();
 					is_vip = true;
 					stat.imsg("find_next: chose pending message");
 					return;
@@ -3004,15 +2989,15 @@ namespace zalrador
 			if (p == null)
 				return;
 			string filename1 = String.Format("{0}\\message_{1}.txt", saved_dir, i);
-			System.IO.StreamWriter o3 = new System.IO.StreamWriter(filename1);
+			System.IO.StreamWriter writer = new System.IO.StreamWriter(filename1);
 			try
 			{
-				o3.Write(p);
+				writer.Write(p);
 			}
 			finally
 			{
-				if (o3 != null)
-					((IDisposable)o3).Dispose();
+				if (writer != null)
+					writer.Dispose();
 			}
 			Process.Start(filename1);
 		}
@@ -3045,13 +3030,11 @@ namespace zalrador
 
 		private void menu_redirect_Click(object sender, EventArgs e)
 		{
-			mainform owner1 = owner;
-
 			if (m == null)
 				return;
 			stat.imsg("reply body {0}", m.text.ToString());
 			stat.imsg("MENU_REDIRECT_CLICKED");
-			owner1.popup_send_message("", mentry.mb, mentry, this.msg, "", sendmail.Mode.Redirect);
+			owner.popup_send_message("", mentry.mb, mentry, this.msg, "", sendmail.Mode.Redirect);
 			todo = readmsg.myaction.Seen;
 			do_ok();
 		}
@@ -3197,11 +3180,11 @@ namespace zalrador
 			if (m == null)
 				return;
 			int i = e.ItemIndex;
-			string email = "From";
+			string header = "From";
 			string subject = m.get_header("Subject");
 			string age = "";
 			string size = "";
-			string til_at2 = "";
+			string to_prefix = "";
 			if (m.is_reminder)
 			{
 				Color c = Color.Yellow;
@@ -3234,14 +3217,14 @@ namespace zalrador
 			}
 			if(m.mb.foldername == "Sent")
 			{
-				email = "To";
-				til_at2 = "To:";
+				header = "To";
+				to_prefix = "To:";
 			}
 			string from  = stat.email_only(m.get_header("From"));
 			Friend f;
 			f = Background.find_friend(from);
-			string s3 = til_at2+ stat.brief_name(m.get_header(email));
-			string sizexx = stat.nice_size2(m.size);
+			string s3 = to_prefix+ stat.brief_name(m.get_header(header));
+			string brief_size = stat.nice_size2(m.size);
 			string fs = String.Format("{0}", s3);
 			string shortened;
 			try
@@ -3291,10 +3274,10 @@ namespace zalrador
 			boundx.Offset(boundx.Width - 30, 0);
 			if(m.next_date != 0)
 			{
-				string s4x = "";
+				string repeat_text = "";
 				if(m.when_repeat > 0)
-					s4x = String.Format("Rep {0}", stat.nice_age_brief(m.when_repeat));
-				age = String.Format("Due {0} {1}", stat.nice_when(m.next_date),s4x);
+					repeat_text = String.Format("Rep {0}", stat.nice_age_brief(m.when_repeat));
+				age = String.Format("Due {0} {1}", stat.nice_when(m.next_date),repeat_text);
 				stat.imsg("age string {0}", age);
 				boundx.Offset(-100, 0);
 			}
