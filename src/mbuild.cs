@@ -70,14 +70,13 @@ namespace zalrador {
         /// </summary>
         public void add_base64 (StringBuilder b, string html)
 	{
-	    byte[] b64 = Encoding.UTF8.GetBytes (html);
+	    byte[] bytes = Encoding.UTF8.GetBytes (html);
 	    int c;
-	    for (var i = 0; i < b64.Length;) {
-		c = b64.Length - i;
+	    for (var i = 0; i < bytes.Length;) {
+		c = bytes.Length - i;
 		if (c > 57)
 		    c = 57;
-		string zz = Convert.ToBase64String (b64, i, c);
-		b.AppendFormat ("{0}\r\n", zz);
+		b.AppendFormat ("{0}\r\n", Convert.ToBase64String (bytes, i, c));
 		i += c;
 	    }
 	}
@@ -95,10 +94,9 @@ namespace zalrador {
 	    sb.AppendFormat ("To: ");
 
 	    foreach (String t in to) {
-                string t1 = t;
 		if (count > 0)
 		    sb.AppendFormat (",");
-		sb.AppendFormat ("{0}", t1);
+		sb.AppendFormat ("{0}", t);
 		count++;
 	    }
 	    sb.AppendFormat ("\r\n");
@@ -115,10 +113,9 @@ namespace zalrador {
 		sb.AppendFormat ("boundary=\"{0}\"\r\n", b2);
 	    }
 
-	    foreach (String t2 in headers) {
-		String t1 = t2;
-		sb.AppendFormat ("{0}\r\n", t1);
-		stat.imsg ("Add headers {0}", t1);
+	    foreach (String t in headers) {
+		sb.AppendFormat ("{0}\r\n", t);
+		stat.imsg ("Add headers {0}", t);
 	    }
 
 	    sb.AppendFormat ("\r\n");
@@ -249,16 +246,15 @@ namespace zalrador {
 	    {
 		int length = (int) reader.BaseStream.Length;
 		for (;;) {
-		    byte[] s1 = reader.ReadBytes (57);
-		    if (s1 == null) {
+		    byte[] chunk = reader.ReadBytes (57);
+		    if (chunk == null) {
 			break;
 		    }
-		    int len1 = s1.Count();
+		    int len1 = chunk.Count();
 		    if (len1 <= 0) {
 			break;
 		    }
-		    string zz = Convert.ToBase64String (s1);
-		    b.AppendFormat ("{0}\r\n", zz);
+		    b.AppendFormat ("{0}\r\n", Convert.ToBase64String (chunk));
 		}
 	    }
 	    b.AppendFormat ("\r\n");

@@ -85,7 +85,7 @@ public class sendmail : Form, IMessageFilter {
         set_subj(false);
         Background.collection_to(to.AutoCompleteCustomSource);
         Application.AddMessageFilter(this);
-        this.FormClosed += new FormClosedEventHandler(Form1_FormClosed);
+        this.FormClosed += new FormClosedEventHandler(sendmail_FormClosed);
         stat.imsg("SENDMAIL: CREATED");
     }
     protected override void Dispose(bool disposing)
@@ -479,7 +479,7 @@ public class sendmail : Form, IMessageFilter {
     /// Removes the application-wide message filter; without this, a closed form would keep
     /// intercepting Tab.
     /// </summary>
-    private void Form1_FormClosed(object sender, FormClosedEventArgs e)
+    private void sendmail_FormClosed(object sender, FormClosedEventArgs e)
     {
         Application.RemoveMessageFilter(this);
     }
@@ -816,8 +816,7 @@ public class sendmail : Form, IMessageFilter {
 	
 	bool found = false;
 	foreach (string name in names) {
-	    string n = name;
-	    if (n.Trim().StartsWith(listclue)) {
+	    if (name.Trim().StartsWith(listclue)) {
 		found = true;
 		break;
 	    }
@@ -868,8 +867,7 @@ public class sendmail : Form, IMessageFilter {
     }
     public string get_body_html() 
     {
-	string h = stat.fix_blank_div(HTMLEditor.DocumentText);
-	return h;
+	return stat.fix_blank_div(HTMLEditor.DocumentText);
     }
     /// <summary>
     /// Returns the plain-text lines of the body for the send log and for building a subject.
@@ -1384,7 +1382,7 @@ public class sendmail : Form, IMessageFilter {
     /// OL; qdepth counts BLOCKQUOTE ancestors. When found, the marker is deleted and th.depth
     /// records the quote depth. The result is true only when the marker is inside a list.
     /// </summary>
-    private bool is_inside(HtmlElementCollection body, HtmlElement thing, bool xisin, int depth, int qdepth, Thing th)
+    private bool is_inside(HtmlElementCollection body, HtmlElement marker, bool xisin, int depth, int qdepth, Thing th)
     {
 	bool isin = xisin;
 	foreach (HtmlElement e in body)
@@ -1397,9 +1395,9 @@ public class sendmail : Form, IMessageFilter {
 	    if (e.TagName=="BLOCKQUOTE") q++;
 	    if (e.CanHaveChildren)
 		if (e.Children != null && e.Children.Count > 0)
-		    if (is_inside(e.Children, thing, isin, depth+1, q, th))
+		    if (is_inside(e.Children, marker, isin, depth+1, q, th))
 			return true;
-	    if (e==thing) {
+	    if (e==marker) {
 		e.OuterHtml="";
 		th.depth = qdepth;
 		if (isin) return true;
